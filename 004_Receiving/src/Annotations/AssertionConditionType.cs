@@ -1,0 +1,28 @@
+namespace Receiving.Annotations
+{
+  /// <summary>
+  /// Conditions an asserted parameter is expected to meet.
+  /// </summary>
+  public enum AssertionConditionType
+  {
+    /// <summary>
+    /// Indicates that the marked parameter should be evaluated to true.
+    /// </summary>
+    IS_TRUE,
+
+    /// <summary>
+    /// Indicates that the marked parameter should be evaluated to false.
+    /// </summary>
+    IS_FALSE,
+
+    /// <summary>
+    /// Indicates that the marked parameter should be evaluated to null value.
+    /// </summary>
+    IS_NULL,
+
+    /// <summary>
+    /// Indicates that the marked parameter should be evaluated to not null value.
+    /// </summary>
+    IS_NOT_NULL,
+  }
+}

@@ -1,0 +1,13 @@
+namespace Receiving
+{
+    /// <summary>
+    /// Kinds of transaction.
+    /// </summary>
+    public enum MyLotteryType
+    {
+        Receiving,
+        Return,
+        Count,
+        Activate
+    }
+}
