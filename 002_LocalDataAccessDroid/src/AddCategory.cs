@@ -6,6 +6,9 @@ namespace LocalDataAccess.Droid
     using Android.Support.V7.App;
     using Android.Views;
     using Android.Widget;
+    using LocalDataAccess;
+    using Receiving;
+    using Receiving.Droid;
     using System.ServiceModel;
     using System.Text;
 
@@ -19,8 +22,6 @@ namespace LocalDataAccess.Droid
         private EditText mCategoryText;
         private Button mBtnSelectionCompleted;
         private Button mBtnCancelled;
-
-        private MainSettings localMainSettings;
 
         // delegate
         public event EventHandler RefreshMyCategory;
@@ -44,11 +45,10 @@ namespace LocalDataAccess.Droid
             // field.
             this.Activity.Window.SetSoftInputMode(SoftInput.AlwaysVisible);
 
-            // Settings are loaded once per view, so StoreName and ClientName come from this
+            // Settings are loaded once per view, so the store and company come from this
             // snapshot when saving.
-            this.localMainSettings = new MainSettings();
             string strErrorMsg;
-            this.localMainSettings.Load(out strErrorMsg);
+            MainSettings.Load(out strErrorMsg);
             if (!string.IsNullOrEmpty(strErrorMsg))
             {
                 MainActivity.ShowError("Exception", strErrorMsg, this.Activity);
@@ -87,25 +87,25 @@ namespace LocalDataAccess.Droid
             string strErrorMsg = string.Empty;
             var recordSaved = new ClientCategory();
 
-            recordSaved.StoreName = this.localMainSettings.StoreName;
-            recordSaved.ClientNumber = this.localMainSettings.ClientName;
+            recordSaved.StoreName = MainSettings.selectedStore?.Name;
+            recordSaved.ClientNumber = MainSettings.selectedCompany?.Name;
             recordSaved.Category = this.mCategoryText.Text.Trim();
 
             // The DAL reports problems through strErrorMsg while still returning a result, so the
             // error is shown and the result is then checked on its own.
-            var result = DAL.AddNewCategory(recordSaved, ref strErrorMsg);
+            var result = DAL.AddNewCategory(recordSaved, out strErrorMsg);
 
             if (!string.IsNullOrEmpty(strErrorMsg))
                 MainActivity.ShowError("Exception", strErrorMsg, this.Activity);
 
-            if (result == DAL.AddCategoryResult.Success)
+            if (result == DAL.AddCategoryResult.NewCategoryCreated)
             {
                 // The trimmed text is written to both the record and SelectedVendor, so the saved
                 // setting matches the stored category exactly.
-                this.localMainSettings.SelectedVendor = recordSaved.Category = this.mCategoryText.Text.Trim();
+                MainSettings.SelectedVendor = recordSaved.Category = this.mCategoryText.Text.Trim();
 
                 string errMsg = string.Empty;
-                bool returnResult = this.localMainSettings.Save(out errMsg);
+                bool returnResult = MainSettings.Save(out errMsg);
                 if (!string.IsNullOrEmpty(errMsg))
                 {
                     MainActivity.ShowError("Exception", errMsg, this.Activity);
@@ -116,14 +116,14 @@ namespace LocalDataAccess.Droid
                 if (returnResult == false)
                 {
                     string strMessage = "Unable to save settings changes.";
-                    strMessage += Environment.NewLine + "Make sure this device has been allocated a unique CLIENT NAME in main settings";
+                    strMessage += System.Environment.NewLine + "Make sure this device has been allocated a unique CLIENT NAME in main settings";
                     MainActivity.ShowError("Error", strMessage, this.Activity);
                 }
 
                 // Fire off the event to update the category spinner, cause this activity cannot update the spinner because rotation will reset it
                 RefreshMyCategory(this, null);
             }
-            else if (result == DAL.AddCategoryResult.Duplicate)
+            else if (result == DAL.AddCategoryResult.CategoryAlreadyExists)
             {
                 // The alert is built from the fragment's context but shown after Dismiss below, so
                 // its buttons run once this dialog has closed.
@@ -135,7 +135,7 @@ namespace LocalDataAccess.Droid
                 alert.SetButton("OK", (c, ev) =>
                 {
                     // delete the category
-                    DAL.DeleteCategoryByName(this.localMainSettings.ClientName, recordSaved.StoreName, recordSaved.Category);
+                    DAL.DeleteCategoryByName(recordSaved.ClientNumber, recordSaved.StoreName, recordSaved.Category);
 
                     // Fire off the event to update the category spinner, cause this activity cannot update the spinner because rotation will reset it
                     RefreshMyCategory(this, null);

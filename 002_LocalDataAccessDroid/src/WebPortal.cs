@@ -1,7 +1,14 @@
 using Android.App;
+using Android.Content;
 using Android.Widget;
-using LocalModels;
+using ModalNavigation.Droid;
+using Newtonsoft.Json;
+using Receiving;
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Runtime.ExceptionServices;
+using System.Threading.Tasks;
 using System.CodeDom.Compiler;
 using System.Diagnostics;
 using System.IO;
@@ -9,16 +16,22 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using Xamarin.Forms;
 
-
+[assembly: Dependency(typeof(LocalDataAccess.Droid.WebPortal))]
 namespace LocalDataAccess.Droid
 {
-    public class WebPortal
+    using ScannerCollectionWCF;
+
+    /// <summary>
+    /// The back office's web services: the ScannerWebServiceSoap calls behind IWebPortal, and the
+    /// older ScannerCollectionWCF calls.
+    /// </summary>
+    public class WebPortal : IWebPortal
     {
         private readonly string _webUrl;
         private ScannerCollectionWCFClient myWebservice;
-        private EditClientStore caller;
+        private SettingsDetails caller;
 
-        public async void Test(EditClientStore _caller)
+        public async void Test(SettingsDetails _caller)
         {
             Caller = _caller;
             string ErrorMessage;
@@ -87,7 +100,7 @@ namespace LocalDataAccess.Droid
             }
         }
 
-        public void ImportMaster(string clientNumber, EditClientStore _caller)
+        public void ImportMaster(string clientNumber, SettingsDetails _caller)
         {
             caller = _caller;
             string ErrorMessage;
@@ -138,7 +151,7 @@ namespace LocalDataAccess.Droid
 
 
                     string errorMessage = null;
-                    if (!DAL.OverwriteDB(tempPath, ref errorMessage, "Scanner.sqlite"))
+                    if (!DAL.OverwriteDB(tempPath, out errorMessage, "Scanner.sqlite"))
                     {
 #pragma warning disable CS4014 // Because this call is not awaited, execution of the current method continues before the call is completed
                         Device.BeginInvokeOnMainThread(() =>
@@ -195,7 +208,7 @@ namespace LocalDataAccess.Droid
         }
 
 
-        public bool ExportClient(byte[] clientDatabaseContents, EditClientStore _caller, string clientNumber, string deviceID, out string ErrorMessage)
+        public bool ExportClient(byte[] clientDatabaseContents, SettingsDetails _caller, string clientNumber, string deviceID, out string ErrorMessage)
         {
             Caller = _caller;
             string tErrorMessage;
@@ -289,7 +302,7 @@ namespace LocalDataAccess.Droid
             }
         }
 
-        public void ValidateClientNumber(string clientNumber, string deviceID, EditClientStore _caller)
+        public void ValidateClientNumber(string clientNumber, string deviceID, SettingsDetails _caller)
         {
             caller = _caller;
             string ErrorMessage;
@@ -368,7 +381,7 @@ namespace LocalDataAccess.Droid
             }
         }
 
-        public void ImportClient(string clientNumber, EditClientStore _caller)
+        public void ImportClient(string clientNumber, SettingsDetails _caller)
         {
             caller = _caller;
             string ErrorMessage;
@@ -409,7 +422,7 @@ namespace LocalDataAccess.Droid
 
 
                     string errorMessage = null;
-                    if (!DAL.OverwriteDB(tempPath, ref errorMessage, "ScannerClient.sqlite"))
+                    if (!DAL.OverwriteDB(tempPath, out errorMessage, "ScannerClient.sqlite"))
                     {
 #pragma warning disable CS4014 // Because this call is not awaited, execution of the current method continues before the call is completed
                         Device.BeginInvokeOnMainThread(() =>
@@ -465,6 +478,10 @@ namespace LocalDataAccess.Droid
             }
         }
 
+        public WebPortal()
+        {
+        }
+
         public WebPortal(string url)
         {
             _webUrl = url;
@@ -476,18 +493,9 @@ namespace LocalDataAccess.Droid
         {
             try
             {
-                BasicHttpBinding newBinding = new BasicHttpBinding() { Name = "basicHttpBinding", MaxBufferSize = 2147483647, MaxReceivedMessageSize = 2147483647 };
-
-                TimeSpan timeout = new TimeSpan(0, 10, 0);
-                newBinding.CloseTimeout = timeout;
-                newBinding.OpenTimeout = timeout;
-                newBinding.ReceiveTimeout = timeout;
-                newBinding.SendTimeout = timeout;
                 EndpointAddress newAddress = new EndpointAddress(new Uri(_webUrl));
-                newBinding.MaxBufferSize = 2147483647;
-                newBinding.MaxReceivedMessageSize = 2147483647;
 
-                myWebservice = new ScannerCollectionWCFClient(newBinding, newAddress);
+                myWebservice = new ScannerCollectionWCFClient(NewBinding(), newAddress);
                 myWebservice.TestCompleted += new EventHandler<TestCompletedEventArgs>(TestCompleted);
                 myWebservice.ImportDatabaseCompleted += new EventHandler<ImportDatabaseCompletedEventArgs>(ExportClientCompleted);
                 myWebservice.ExportDatabaseCompleted += new EventHandler<ExportDatabaseCompletedEventArgs>(ImportMasterCompleted);
@@ -504,7 +512,347 @@ namespace LocalDataAccess.Droid
             }
         }
 
-        public EditClientStore Caller { get => caller; set => caller = value; }
+        public SettingsDetails Caller { get => caller; set => caller = value; }
+
+        private static BasicHttpBinding NewBinding()
+        {
+            BasicHttpBinding newBinding = new BasicHttpBinding() { Name = "basicHttpBinding", MaxBufferSize = 2147483647, MaxReceivedMessageSize = 2147483647 };
+
+            TimeSpan timeout = new TimeSpan(0, 10, 0);
+            newBinding.CloseTimeout = timeout;
+            newBinding.OpenTimeout = timeout;
+            newBinding.ReceiveTimeout = timeout;
+            newBinding.SendTimeout = timeout;
+            return newBinding;
+        }
+
+        /// <summary>
+        /// Shows a toast from any thread; the task ends once it is shown.
+        /// </summary>
+        public static Task SafeToast(Context context, string text, ToastLength length)
+        {
+            var shown = new TaskCompletionSource<bool>();
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                Toast.MakeText(context, text, length).Show();
+                shown.SetResult(true);
+            });
+            return shown.Task;
+        }
+
+        private static Task ShowToast(string text)
+        {
+            return SafeToast(Android.App.Application.Context, text, ToastLength.Long);
+        }
+
+        /// <summary>
+        /// Runs one call of the ScannerWebServiceSoap client and waits for its completed event; a
+        /// failed call throws its error.
+        /// </summary>
+        private static async Task<T> Call<T>(string url, Action<ScannerWebServiceSoapClient, EventHandler<T>> subscribe, Action<ScannerWebServiceSoapClient> start)
+            where T : AsyncCompletedEventArgs
+        {
+            var completed = new TaskCompletionSource<T>();
+            var client = new ScannerWebServiceSoapClient(NewBinding(), new EndpointAddress(new Uri(url)));
+            subscribe(client, (s, e) => completed.SetResult(e));
+            start(client);
+            T result = await completed.Task;
+            if (result.Error != null)
+            {
+                ExceptionDispatchInfo.Capture(result.Error).Throw();
+            }
+            return result;
+        }
+
+        private static tempuri.org.ScannerParms Parms(string companyID, bool isBackOffice, string storeID)
+        {
+            return new tempuri.org.ScannerParms { CompanyID = companyID, IsBackOffice = isBackOffice, StoreID = storeID };
+        }
+
+        public async void Test(string url, SettingsDetails caller)
+        {
+            try
+            {
+                var e = await Call<global::TestCompletedEventArgs>(url, (c, h) => c.TestCompleted += h, c => c.TestAsync());
+                await ShowToast(e.Result == "Successful" ? "Successful test" : "Unsuccessful test " + e.Result);
+            }
+            catch (Exception ex)
+            {
+                await ShowToast("Unsuccessful test " + ex.Message);
+            }
+            caller.TurnOffProgressBar();
+        }
+
+        public async void SignonAndGetCompanies(SettingsDetails caller, string url)
+        {
+            try
+            {
+                var parms = new tempuri.org.ScannerParms { Username = caller.UserName, Password = caller.Password };
+                var e = await Call<SignonCompletedEventArgs>(url, (c, h) => c.SignonCompleted += h, c => c.SignonAsync(caller.UserName, caller.Password, parms));
+                if (e.Result)
+                {
+                    GetCompanies(caller, url);
+                    return;
+                }
+                await ShowToast("Sign on failed " + e.errormessage);
+            }
+            catch (Exception ex)
+            {
+                await ShowToast("Error connecting to web service " + ex.Message);
+            }
+            caller.TurnOffProgressBar();
+        }
+
+        /// <summary>
+        /// The user's companies replace the stored ones, then the caller shows them.
+        /// </summary>
+        public async void GetCompanies(SettingsDetails caller, string url)
+        {
+            try
+            {
+                var e = await Call<GetCompanyListCompletedEventArgs>(url, (c, h) => c.GetCompanyListCompleted += h, c => c.GetCompanyListAsync(caller.UserName, caller.Password));
+                if (e.Result)
+                {
+                    await DALLocal.ClearCompanies();
+                    foreach (var company in JsonConvert.DeserializeObject<List<Company>>(e.companylist))
+                    {
+                        await DALLocal.InsertCompany(company);
+                    }
+                    caller.LoadCompanies();
+                    return;
+                }
+                await ShowToast("Unable to get companies " + e.errormessage);
+            }
+            catch (Exception ex)
+            {
+                await ShowToast("Error connecting to web service " + ex.Message);
+            }
+            caller.TurnOffProgressBar();
+        }
+
+        /// <summary>
+        /// The company's stores replace the stored ones, then the caller shows them.
+        /// </summary>
+        public async void GetStoresForCompany(SettingsDetails caller, bool isBackOffice, Company myCompany, string url)
+        {
+            try
+            {
+                var e = await Call<GetStoreListCompletedEventArgs>(url, (c, h) => c.GetStoreListCompleted += h, c => c.GetStoreListAsync(Parms(myCompany.CompanyId, isBackOffice, null)));
+                if (e.Result)
+                {
+                    await DALLocal.ClearStores();
+                    foreach (var store in JsonConvert.DeserializeObject<List<Store>>(e.storelist))
+                    {
+                        await DALLocal.InsertStore(store);
+                    }
+                }
+                else
+                {
+                    await ShowToast("Unable to get stores " + e.errormessage);
+                }
+            }
+            catch (Exception ex)
+            {
+                await ShowToast("Error connecting to web service " + ex.Message);
+            }
+            caller.LoadStores();
+        }
+
+        /// <summary>
+        /// The master comes in chunks: the first with the server's file name and length, the
+        /// rest through ContinueRefresh, each appended to a local file.
+        /// </summary>
+        public async void StartRefresh(Receiving.Popups.ProgressBar caller, string url, string companyID, bool isBackOffice, string storeID)
+        {
+            try
+            {
+                var e = await Call<ExportDatabaseInitializeCompletedEventArgs>(url, (c, h) => c.ExportDatabaseInitializeCompleted += h,
+                    c => c.ExportDatabaseInitializeAsync(Parms(companyID, isBackOffice, storeID)));
+                if (!e.Result)
+                {
+                    RefreshFailed(caller, e.errormessage);
+                    return;
+                }
+                IFileIO fileIO = DependencyService.Get<IFileIO>();
+                var parm = new FileXferParm { LocalFileName = fileIO.GetPath(MasterDAL.MasterName), FileLength = e.fileLength };
+                fileIO.DeleteFile(parm.LocalFileName);
+                fileIO.WriteData(parm.LocalFileName, e.dataReturned);
+                ContinueRefresh(caller, url, companyID, isBackOffice, storeID, e.fileName, e.dataReturned.Length, parm);
+            }
+            catch (Exception ex)
+            {
+                RefreshFailed(caller, ex.Message);
+            }
+        }
+
+        public async void ContinueRefresh(Receiving.Popups.ProgressBar caller, string url, string companyID, bool isBackOffice, string storeID, string fileName,
+            int position, FileXferParm parm)
+        {
+            caller.UpdateProgress(position, parm.FileLength);
+            if (position >= parm.FileLength)
+            {
+                FinishRefresh(caller, parm.LocalFileName);
+                return;
+            }
+            try
+            {
+                var e = await Call<ExportDatabaseChunkCompletedEventArgs>(url, (c, h) => c.ExportDatabaseChunkCompleted += h,
+                    c => c.ExportDatabaseChunkAsync(Parms(companyID, isBackOffice, storeID), fileName, position));
+                if (!e.Result || e.dataReturned == null || e.dataReturned.Length == 0)
+                {
+                    RefreshFailed(caller, e.errormessage);
+                    return;
+                }
+                DependencyService.Get<IFileIO>().WriteData(parm.LocalFileName, e.dataReturned);
+                ContinueRefresh(caller, url, companyID, isBackOffice, storeID, fileName, position + e.dataReturned.Length, parm);
+            }
+            catch (Exception ex)
+            {
+                RefreshFailed(caller, ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// The same master in one piece.
+        /// </summary>
+        public async void RefreshPricebook(Receiving.Popups.ProgressBar caller, string url, string companyID, bool isBackOffice, string storeID)
+        {
+            try
+            {
+                var e = await Call<global::ExportDatabaseCompletedEventArgs>(url, (c, h) => c.ExportDatabaseCompleted += h,
+                    c => c.ExportDatabaseAsync(Parms(companyID, isBackOffice, storeID)));
+                if (!e.Result)
+                {
+                    RefreshFailed(caller, e.errormessage);
+                    return;
+                }
+                string localFileName = DependencyService.Get<IFileIO>().GetPath(MasterDAL.MasterName);
+                DependencyService.Get<IFileIO>().DeleteFile(localFileName);
+                DependencyService.Get<IFileIO>().WriteData(localFileName, e.dataReturned);
+                FinishRefresh(caller, localFileName);
+            }
+            catch (Exception ex)
+            {
+                RefreshFailed(caller, ex.Message);
+            }
+        }
+
+        private static void FinishRefresh(Receiving.Popups.ProgressBar caller, string localFileName)
+        {
+            string errorMessage;
+            if (MasterDAL.OverwriteDB(localFileName, out errorMessage, MasterDAL.MasterName))
+            {
+                caller.ChangeTextToOK();
+            }
+            else
+            {
+                RefreshFailed(caller, errorMessage);
+            }
+        }
+
+        private static void RefreshFailed(Receiving.Popups.ProgressBar caller, string errorMessage)
+        {
+            caller.HideProgress();
+            caller.SetStatus("Download Failed " + errorMessage);
+        }
+
+        /// <summary>
+        /// The caller deletes the sent invoices when the back office took them.
+        /// </summary>
+        public async Task<bool> SendTransactionsToWebService(UploadForm caller, string url, string transactionContents, bool isBackOffice,
+            string companyId, string storeId)
+        {
+            string errorMessage;
+            try
+            {
+                var e = await Call<ImportTransactionsCompletedEventArgs>(url, (c, h) => c.ImportTransactionsCompleted += h,
+                    c => c.ImportTransactionsAsync(Parms(companyId, isBackOffice, storeId), transactionContents));
+                if (e.Result)
+                {
+                    caller.DeleteInvoicesAfterUpload();
+                    return true;
+                }
+                errorMessage = e.errormessage;
+            }
+            catch (Exception ex)
+            {
+                errorMessage = ex.Message;
+            }
+            await ShowToast("Upload failed " + errorMessage);
+            caller.AfterUpload();
+            return false;
+        }
+
+        public async Task<bool> SendDatabaseToWebService(Receiving.Pages.MenuPage caller, string url, string initialError, byte[] clientDatabaseContents,
+            bool isBackOffice, string companyId, string storeId)
+        {
+            string errorMessage = initialError;
+            try
+            {
+                if (clientDatabaseContents != null)
+                {
+                    var e = await Call<global::ImportDatabaseCompletedEventArgs>(url, (c, h) => c.ImportDatabaseCompleted += h,
+                        c => c.ImportDatabaseAsync(Parms(companyId, isBackOffice, storeId), clientDatabaseContents));
+                    if (e.Result)
+                    {
+                        return true;
+                    }
+                    errorMessage = e.errormessage;
+                }
+            }
+            catch (Exception ex)
+            {
+                errorMessage = ex.Message;
+            }
+            await ShowToast("Unable to send the database " + errorMessage);
+            return false;
+        }
+
+        /// <summary>
+        /// The company's items replace those the simple count looks codes up in.
+        /// </summary>
+        public async Task<bool> GetItemPkgContentInJsonFormat(Receiving.Pages.MenuPage caller, string url, Guid CompanyID)
+        {
+            string errorMessage;
+            try
+            {
+                var e = await Call<GetItemPkgContentInJsonFormatCompletedEventArgs>(url, (c, h) => c.GetItemPkgContentInJsonFormatCompleted += h,
+                    c => c.GetItemPkgContentInJsonFormatAsync(CompanyID));
+                if (string.IsNullOrEmpty(e.errorMessage))
+                {
+                    await MasterDAL.ClearSimpleItemPkgTable();
+                    return await MasterDAL.PopulateItemPkgs(JsonConvert.DeserializeObject<List<SimpleItemPkg>>(e.Result));
+                }
+                errorMessage = e.errorMessage;
+            }
+            catch (Exception ex)
+            {
+                errorMessage = ex.Message;
+            }
+            await ShowToast("Unable to get items " + errorMessage);
+            return false;
+        }
+
+        public async Task<bool> PutSimplePhysicalCountData(Receiving.Pages.MenuPage caller, string url, string physicalCountRecords, string StoreName)
+        {
+            string errorMessage;
+            try
+            {
+                var e = await Call<PutSimplePhysicalCountDataCompletedEventArgs>(url, (c, h) => c.PutSimplePhysicalCountDataCompleted += h,
+                    c => c.PutSimplePhysicalCountDataAsync(physicalCountRecords, StoreName));
+                if (e.Result)
+                {
+                    return true;
+                }
+                errorMessage = e.errorMessage;
+            }
+            catch (Exception ex)
+            {
+                errorMessage = ex.Message;
+            }
+            await ShowToast("Unable to send the counts " + errorMessage);
+            return false;
+        }
 
         public class ImportDatabaseResponse
         {

@@ -1460,3 +1460,1542 @@ public class ScannerWebServiceSoapClient : System.ServiceModel.ClientBase<Scanne
         }
     }
 }
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class HelloWorldRequest {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="HelloWorld", Namespace="http://tempuri.org/", Order=0)]
+    public HelloWorldRequestBody Body;
+    
+    public HelloWorldRequest() {
+    }
+    
+    public HelloWorldRequest(HelloWorldRequestBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute()]
+public class HelloWorldRequestBody {
+    
+    public HelloWorldRequestBody() {
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class HelloWorldResponse {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="HelloWorldResponse", Namespace="http://tempuri.org/", Order=0)]
+    public HelloWorldResponseBody Body;
+    
+    public HelloWorldResponse() {
+    }
+    
+    public HelloWorldResponse(HelloWorldResponseBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class HelloWorldResponseBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+    public string HelloWorldResult;
+    
+    public HelloWorldResponseBody() {
+    }
+    
+    public HelloWorldResponseBody(string HelloWorldResult) {
+        this.HelloWorldResult = HelloWorldResult;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class TestRequest {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="Test", Namespace="http://tempuri.org/", Order=0)]
+    public TestRequestBody Body;
+    
+    public TestRequest() {
+    }
+    
+    public TestRequest(TestRequestBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute()]
+public class TestRequestBody {
+    
+    public TestRequestBody() {
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class TestResponse {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="TestResponse", Namespace="http://tempuri.org/", Order=0)]
+    public TestResponseBody Body;
+    
+    public TestResponse() {
+    }
+    
+    public TestResponse(TestResponseBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class TestResponseBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+    public string TestResult;
+    
+    public TestResponseBody() {
+    }
+    
+    public TestResponseBody(string TestResult) {
+        this.TestResult = TestResult;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class SignonRequest {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="Signon", Namespace="http://tempuri.org/", Order=0)]
+    public SignonRequestBody Body;
+    
+    public SignonRequest() {
+    }
+    
+    public SignonRequest(SignonRequestBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class SignonRequestBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+    public string username;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+    public string password;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+    public tempuri.org.ScannerParms scannerParameters;
+    
+    public SignonRequestBody() {
+    }
+    
+    public SignonRequestBody(string username, string password, tempuri.org.ScannerParms scannerParameters) {
+        this.username = username;
+        this.password = password;
+        this.scannerParameters = scannerParameters;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class SignonResponse {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="SignonResponse", Namespace="http://tempuri.org/", Order=0)]
+    public SignonResponseBody Body;
+    
+    public SignonResponse() {
+    }
+    
+    public SignonResponse(SignonResponseBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class SignonResponseBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(IsRequired=true, Order=0)]
+    public bool SignonResult;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+    public string errormessage;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+    public string userid;
+    
+    public SignonResponseBody() {
+    }
+    
+    public SignonResponseBody(bool SignonResult, string errormessage, string userid) {
+        this.SignonResult = SignonResult;
+        this.errormessage = errormessage;
+        this.userid = userid;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class SignonPinRequest {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="SignonPin", Namespace="http://tempuri.org/", Order=0)]
+    public SignonPinRequestBody Body;
+    
+    public SignonPinRequest() {
+    }
+    
+    public SignonPinRequest(SignonPinRequestBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class SignonPinRequestBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+    public string pin;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+    public tempuri.org.ScannerParms scannerParameters;
+    
+    public SignonPinRequestBody() {
+    }
+    
+    public SignonPinRequestBody(string pin, tempuri.org.ScannerParms scannerParameters) {
+        this.pin = pin;
+        this.scannerParameters = scannerParameters;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class SignonPinResponse {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="SignonPinResponse", Namespace="http://tempuri.org/", Order=0)]
+    public SignonPinResponseBody Body;
+    
+    public SignonPinResponse() {
+    }
+    
+    public SignonPinResponse(SignonPinResponseBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class SignonPinResponseBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(IsRequired=true, Order=0)]
+    public bool SignonPinResult;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+    public string errormessage;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+    public string userid;
+    
+    public SignonPinResponseBody() {
+    }
+    
+    public SignonPinResponseBody(bool SignonPinResult, string errormessage, string userid) {
+        this.SignonPinResult = SignonPinResult;
+        this.errormessage = errormessage;
+        this.userid = userid;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class ProcessMessageSRequest {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="ProcessMessageS", Namespace="http://tempuri.org/", Order=0)]
+    public ProcessMessageSRequestBody Body;
+    
+    public ProcessMessageSRequest() {
+    }
+    
+    public ProcessMessageSRequest(ProcessMessageSRequestBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class ProcessMessageSRequestBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+    public tempuri.org.ScannerParms scannerParameters;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+    public string message;
+    
+    public ProcessMessageSRequestBody() {
+    }
+    
+    public ProcessMessageSRequestBody(tempuri.org.ScannerParms scannerParameters, string message) {
+        this.scannerParameters = scannerParameters;
+        this.message = message;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class ProcessMessageSResponse {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="ProcessMessageSResponse", Namespace="http://tempuri.org/", Order=0)]
+    public ProcessMessageSResponseBody Body;
+    
+    public ProcessMessageSResponse() {
+    }
+    
+    public ProcessMessageSResponse(ProcessMessageSResponseBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class ProcessMessageSResponseBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(IsRequired=true, Order=0)]
+    public bool ProcessMessageSResult;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+    public string errormessage;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+    public string response;
+    
+    public ProcessMessageSResponseBody() {
+    }
+    
+    public ProcessMessageSResponseBody(bool ProcessMessageSResult, string errormessage, string response) {
+        this.ProcessMessageSResult = ProcessMessageSResult;
+        this.errormessage = errormessage;
+        this.response = response;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class ProcessMessageRequest {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="ProcessMessage", Namespace="http://tempuri.org/", Order=0)]
+    public ProcessMessageRequestBody Body;
+    
+    public ProcessMessageRequest() {
+    }
+    
+    public ProcessMessageRequest(ProcessMessageRequestBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class ProcessMessageRequestBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+    public tempuri.org.ScannerParms scannerParameters;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+    public string message;
+    
+    public ProcessMessageRequestBody() {
+    }
+    
+    public ProcessMessageRequestBody(tempuri.org.ScannerParms scannerParameters, string message) {
+        this.scannerParameters = scannerParameters;
+        this.message = message;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class ProcessMessageResponse {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="ProcessMessageResponse", Namespace="http://tempuri.org/", Order=0)]
+    public ProcessMessageResponseBody Body;
+    
+    public ProcessMessageResponse() {
+    }
+    
+    public ProcessMessageResponse(ProcessMessageResponseBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class ProcessMessageResponseBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(IsRequired=true, Order=0)]
+    public bool ProcessMessageResult;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+    public string errormessage;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+    public string response;
+    
+    public ProcessMessageResponseBody() {
+    }
+    
+    public ProcessMessageResponseBody(bool ProcessMessageResult, string errormessage, string response) {
+        this.ProcessMessageResult = ProcessMessageResult;
+        this.errormessage = errormessage;
+        this.response = response;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class GetCompanyListRequest {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="GetCompanyList", Namespace="http://tempuri.org/", Order=0)]
+    public GetCompanyListRequestBody Body;
+    
+    public GetCompanyListRequest() {
+    }
+    
+    public GetCompanyListRequest(GetCompanyListRequestBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class GetCompanyListRequestBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+    public string userName;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+    public string password;
+    
+    public GetCompanyListRequestBody() {
+    }
+    
+    public GetCompanyListRequestBody(string userName, string password) {
+        this.userName = userName;
+        this.password = password;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class GetCompanyListResponse {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="GetCompanyListResponse", Namespace="http://tempuri.org/", Order=0)]
+    public GetCompanyListResponseBody Body;
+    
+    public GetCompanyListResponse() {
+    }
+    
+    public GetCompanyListResponse(GetCompanyListResponseBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class GetCompanyListResponseBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(IsRequired=true, Order=0)]
+    public bool GetCompanyListResult;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+    public string errormessage;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+    public string companylist;
+    
+    public GetCompanyListResponseBody() {
+    }
+    
+    public GetCompanyListResponseBody(bool GetCompanyListResult, string errormessage, string companylist) {
+        this.GetCompanyListResult = GetCompanyListResult;
+        this.errormessage = errormessage;
+        this.companylist = companylist;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class GetStoreListRequest {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="GetStoreList", Namespace="http://tempuri.org/", Order=0)]
+    public GetStoreListRequestBody Body;
+    
+    public GetStoreListRequest() {
+    }
+    
+    public GetStoreListRequest(GetStoreListRequestBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class GetStoreListRequestBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+    public tempuri.org.ScannerParms scannerParameters;
+    
+    public GetStoreListRequestBody() {
+    }
+    
+    public GetStoreListRequestBody(tempuri.org.ScannerParms scannerParameters) {
+        this.scannerParameters = scannerParameters;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class GetStoreListResponse {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="GetStoreListResponse", Namespace="http://tempuri.org/", Order=0)]
+    public GetStoreListResponseBody Body;
+    
+    public GetStoreListResponse() {
+    }
+    
+    public GetStoreListResponse(GetStoreListResponseBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class GetStoreListResponseBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(IsRequired=true, Order=0)]
+    public bool GetStoreListResult;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+    public string errormessage;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+    public string storelist;
+    
+    public GetStoreListResponseBody() {
+    }
+    
+    public GetStoreListResponseBody(bool GetStoreListResult, string errormessage, string storelist) {
+        this.GetStoreListResult = GetStoreListResult;
+        this.errormessage = errormessage;
+        this.storelist = storelist;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class ExportDatabaseRequest {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="ExportDatabase", Namespace="http://tempuri.org/", Order=0)]
+    public ExportDatabaseRequestBody Body;
+    
+    public ExportDatabaseRequest() {
+    }
+    
+    public ExportDatabaseRequest(ExportDatabaseRequestBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class ExportDatabaseRequestBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+    public tempuri.org.ScannerParms scannerParameters;
+    
+    public ExportDatabaseRequestBody() {
+    }
+    
+    public ExportDatabaseRequestBody(tempuri.org.ScannerParms scannerParameters) {
+        this.scannerParameters = scannerParameters;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class ExportDatabaseResponse {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="ExportDatabaseResponse", Namespace="http://tempuri.org/", Order=0)]
+    public ExportDatabaseResponseBody Body;
+    
+    public ExportDatabaseResponse() {
+    }
+    
+    public ExportDatabaseResponse(ExportDatabaseResponseBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class ExportDatabaseResponseBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(IsRequired=true, Order=0)]
+    public bool ExportDatabaseResult;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+    public byte[] dataReturned;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+    public string errormessage;
+    
+    public ExportDatabaseResponseBody() {
+    }
+    
+    public ExportDatabaseResponseBody(bool ExportDatabaseResult, byte[] dataReturned, string errormessage) {
+        this.ExportDatabaseResult = ExportDatabaseResult;
+        this.dataReturned = dataReturned;
+        this.errormessage = errormessage;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class ExportDatabaseInitializeRequest {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="ExportDatabaseInitialize", Namespace="http://tempuri.org/", Order=0)]
+    public ExportDatabaseInitializeRequestBody Body;
+    
+    public ExportDatabaseInitializeRequest() {
+    }
+    
+    public ExportDatabaseInitializeRequest(ExportDatabaseInitializeRequestBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class ExportDatabaseInitializeRequestBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+    public tempuri.org.ScannerParms scannerParameters;
+    
+    public ExportDatabaseInitializeRequestBody() {
+    }
+    
+    public ExportDatabaseInitializeRequestBody(tempuri.org.ScannerParms scannerParameters) {
+        this.scannerParameters = scannerParameters;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class ExportDatabaseInitializeResponse {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="ExportDatabaseInitializeResponse", Namespace="http://tempuri.org/", Order=0)]
+    public ExportDatabaseInitializeResponseBody Body;
+    
+    public ExportDatabaseInitializeResponse() {
+    }
+    
+    public ExportDatabaseInitializeResponse(ExportDatabaseInitializeResponseBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class ExportDatabaseInitializeResponseBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(IsRequired=true, Order=0)]
+    public bool ExportDatabaseInitializeResult;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+    public string fileName;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(IsRequired=true, Order=2)]
+    public int fileLength;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=3)]
+    public byte[] dataReturned;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=4)]
+    public string errormessage;
+    
+    public ExportDatabaseInitializeResponseBody() {
+    }
+    
+    public ExportDatabaseInitializeResponseBody(bool ExportDatabaseInitializeResult, string fileName, int fileLength, byte[] dataReturned, string errormessage) {
+        this.ExportDatabaseInitializeResult = ExportDatabaseInitializeResult;
+        this.fileName = fileName;
+        this.fileLength = fileLength;
+        this.dataReturned = dataReturned;
+        this.errormessage = errormessage;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class ExportDatabaseChunkRequest {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="ExportDatabaseChunk", Namespace="http://tempuri.org/", Order=0)]
+    public ExportDatabaseChunkRequestBody Body;
+    
+    public ExportDatabaseChunkRequest() {
+    }
+    
+    public ExportDatabaseChunkRequest(ExportDatabaseChunkRequestBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class ExportDatabaseChunkRequestBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+    public tempuri.org.ScannerParms scannerParameters;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+    public string fileName;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(IsRequired=true, Order=2)]
+    public int position;
+    
+    public ExportDatabaseChunkRequestBody() {
+    }
+    
+    public ExportDatabaseChunkRequestBody(tempuri.org.ScannerParms scannerParameters, string fileName, int position) {
+        this.scannerParameters = scannerParameters;
+        this.fileName = fileName;
+        this.position = position;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class ExportDatabaseChunkResponse {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="ExportDatabaseChunkResponse", Namespace="http://tempuri.org/", Order=0)]
+    public ExportDatabaseChunkResponseBody Body;
+    
+    public ExportDatabaseChunkResponse() {
+    }
+    
+    public ExportDatabaseChunkResponse(ExportDatabaseChunkResponseBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class ExportDatabaseChunkResponseBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(IsRequired=true, Order=0)]
+    public bool ExportDatabaseChunkResult;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+    public byte[] dataReturned;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+    public string errormessage;
+    
+    public ExportDatabaseChunkResponseBody() {
+    }
+    
+    public ExportDatabaseChunkResponseBody(bool ExportDatabaseChunkResult, byte[] dataReturned, string errormessage) {
+        this.ExportDatabaseChunkResult = ExportDatabaseChunkResult;
+        this.dataReturned = dataReturned;
+        this.errormessage = errormessage;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class ImportDatabaseRequest {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="ImportDatabase", Namespace="http://tempuri.org/", Order=0)]
+    public ImportDatabaseRequestBody Body;
+    
+    public ImportDatabaseRequest() {
+    }
+    
+    public ImportDatabaseRequest(ImportDatabaseRequestBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class ImportDatabaseRequestBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+    public tempuri.org.ScannerParms scannerParameters;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+    public byte[] dataImported;
+    
+    public ImportDatabaseRequestBody() {
+    }
+    
+    public ImportDatabaseRequestBody(tempuri.org.ScannerParms scannerParameters, byte[] dataImported) {
+        this.scannerParameters = scannerParameters;
+        this.dataImported = dataImported;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class ImportDatabaseResponse {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="ImportDatabaseResponse", Namespace="http://tempuri.org/", Order=0)]
+    public ImportDatabaseResponseBody Body;
+    
+    public ImportDatabaseResponse() {
+    }
+    
+    public ImportDatabaseResponse(ImportDatabaseResponseBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class ImportDatabaseResponseBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(IsRequired=true, Order=0)]
+    public bool ImportDatabaseResult;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+    public string errormessage;
+    
+    public ImportDatabaseResponseBody() {
+    }
+    
+    public ImportDatabaseResponseBody(bool ImportDatabaseResult, string errormessage) {
+        this.ImportDatabaseResult = ImportDatabaseResult;
+        this.errormessage = errormessage;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class ImportTransactionsRequest {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="ImportTransactions", Namespace="http://tempuri.org/", Order=0)]
+    public ImportTransactionsRequestBody Body;
+    
+    public ImportTransactionsRequest() {
+    }
+    
+    public ImportTransactionsRequest(ImportTransactionsRequestBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class ImportTransactionsRequestBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+    public tempuri.org.ScannerParms scannerParameters;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+    public string dataImported;
+    
+    public ImportTransactionsRequestBody() {
+    }
+    
+    public ImportTransactionsRequestBody(tempuri.org.ScannerParms scannerParameters, string dataImported) {
+        this.scannerParameters = scannerParameters;
+        this.dataImported = dataImported;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class ImportTransactionsResponse {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="ImportTransactionsResponse", Namespace="http://tempuri.org/", Order=0)]
+    public ImportTransactionsResponseBody Body;
+    
+    public ImportTransactionsResponse() {
+    }
+    
+    public ImportTransactionsResponse(ImportTransactionsResponseBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class ImportTransactionsResponseBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(IsRequired=true, Order=0)]
+    public bool ImportTransactionsResult;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+    public string errormessage;
+    
+    public ImportTransactionsResponseBody() {
+    }
+    
+    public ImportTransactionsResponseBody(bool ImportTransactionsResult, string errormessage) {
+        this.ImportTransactionsResult = ImportTransactionsResult;
+        this.errormessage = errormessage;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class GetItemPkgContentInJsonFormatRequest {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="GetItemPkgContentInJsonFormat", Namespace="http://tempuri.org/", Order=0)]
+    public GetItemPkgContentInJsonFormatRequestBody Body;
+    
+    public GetItemPkgContentInJsonFormatRequest() {
+    }
+    
+    public GetItemPkgContentInJsonFormatRequest(GetItemPkgContentInJsonFormatRequestBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class GetItemPkgContentInJsonFormatRequestBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(IsRequired=true, Order=0)]
+    public System.Guid CompanyID;
+    
+    public GetItemPkgContentInJsonFormatRequestBody() {
+    }
+    
+    public GetItemPkgContentInJsonFormatRequestBody(System.Guid CompanyID) {
+        this.CompanyID = CompanyID;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class GetItemPkgContentInJsonFormatResponse {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="GetItemPkgContentInJsonFormatResponse", Namespace="http://tempuri.org/", Order=0)]
+    public GetItemPkgContentInJsonFormatResponseBody Body;
+    
+    public GetItemPkgContentInJsonFormatResponse() {
+    }
+    
+    public GetItemPkgContentInJsonFormatResponse(GetItemPkgContentInJsonFormatResponseBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class GetItemPkgContentInJsonFormatResponseBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+    public string GetItemPkgContentInJsonFormatResult;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+    public string errorMessage;
+    
+    public GetItemPkgContentInJsonFormatResponseBody() {
+    }
+    
+    public GetItemPkgContentInJsonFormatResponseBody(string GetItemPkgContentInJsonFormatResult, string errorMessage) {
+        this.GetItemPkgContentInJsonFormatResult = GetItemPkgContentInJsonFormatResult;
+        this.errorMessage = errorMessage;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class PutSimplePhysicalCountDataRequest {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="PutSimplePhysicalCountData", Namespace="http://tempuri.org/", Order=0)]
+    public PutSimplePhysicalCountDataRequestBody Body;
+    
+    public PutSimplePhysicalCountDataRequest() {
+    }
+    
+    public PutSimplePhysicalCountDataRequest(PutSimplePhysicalCountDataRequestBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class PutSimplePhysicalCountDataRequestBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+    public string physicalCountRecords;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+    public string storeName;
+    
+    public PutSimplePhysicalCountDataRequestBody() {
+    }
+    
+    public PutSimplePhysicalCountDataRequestBody(string physicalCountRecords, string storeName) {
+        this.physicalCountRecords = physicalCountRecords;
+        this.storeName = storeName;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+public class PutSimplePhysicalCountDataResponse {
+    
+    [System.ServiceModel.MessageBodyMemberAttribute(Name="PutSimplePhysicalCountDataResponse", Namespace="http://tempuri.org/", Order=0)]
+    public PutSimplePhysicalCountDataResponseBody Body;
+    
+    public PutSimplePhysicalCountDataResponse() {
+    }
+    
+    public PutSimplePhysicalCountDataResponse(PutSimplePhysicalCountDataResponseBody Body) {
+        this.Body = Body;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+[System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+public class PutSimplePhysicalCountDataResponseBody {
+    
+    [System.Runtime.Serialization.DataMemberAttribute(IsRequired=true, Order=0)]
+    public bool PutSimplePhysicalCountDataResult;
+    
+    [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+    public string errorMessage;
+    
+    public PutSimplePhysicalCountDataResponseBody() {
+    }
+    
+    public PutSimplePhysicalCountDataResponseBody(bool PutSimplePhysicalCountDataResult, string errorMessage) {
+        this.PutSimplePhysicalCountDataResult = PutSimplePhysicalCountDataResult;
+        this.errorMessage = errorMessage;
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+public class HelloWorldCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+    
+    private object[] results;
+    
+    public HelloWorldCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+            base(exception, cancelled, userState) {
+        this.results = results;
+    }
+    
+    public string Result {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[0]));
+        }
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+public class TestCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+    
+    private object[] results;
+    
+    public TestCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+            base(exception, cancelled, userState) {
+        this.results = results;
+    }
+    
+    public string Result {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[0]));
+        }
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+public class SignonCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+    
+    private object[] results;
+    
+    public SignonCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+            base(exception, cancelled, userState) {
+        this.results = results;
+    }
+    
+    public string errormessage {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[0]));
+        }
+    }
+    
+    public string userid {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[1]));
+        }
+    }
+    
+    public bool Result {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((bool)(this.results[2]));
+        }
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+public class SignonPinCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+    
+    private object[] results;
+    
+    public SignonPinCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+            base(exception, cancelled, userState) {
+        this.results = results;
+    }
+    
+    public string errormessage {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[0]));
+        }
+    }
+    
+    public string userid {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[1]));
+        }
+    }
+    
+    public bool Result {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((bool)(this.results[2]));
+        }
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+public class ProcessMessageSCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+    
+    private object[] results;
+    
+    public ProcessMessageSCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+            base(exception, cancelled, userState) {
+        this.results = results;
+    }
+    
+    public string errormessage {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[0]));
+        }
+    }
+    
+    public string response {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[1]));
+        }
+    }
+    
+    public bool Result {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((bool)(this.results[2]));
+        }
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+public class ProcessMessageCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+    
+    private object[] results;
+    
+    public ProcessMessageCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+            base(exception, cancelled, userState) {
+        this.results = results;
+    }
+    
+    public string errormessage {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[0]));
+        }
+    }
+    
+    public string response {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[1]));
+        }
+    }
+    
+    public bool Result {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((bool)(this.results[2]));
+        }
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+public class GetCompanyListCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+    
+    private object[] results;
+    
+    public GetCompanyListCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+            base(exception, cancelled, userState) {
+        this.results = results;
+    }
+    
+    public string errormessage {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[0]));
+        }
+    }
+    
+    public string companylist {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[1]));
+        }
+    }
+    
+    public bool Result {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((bool)(this.results[2]));
+        }
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+public class GetStoreListCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+    
+    private object[] results;
+    
+    public GetStoreListCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+            base(exception, cancelled, userState) {
+        this.results = results;
+    }
+    
+    public string errormessage {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[0]));
+        }
+    }
+    
+    public string storelist {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[1]));
+        }
+    }
+    
+    public bool Result {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((bool)(this.results[2]));
+        }
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+public class ExportDatabaseCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+    
+    private object[] results;
+    
+    public ExportDatabaseCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+            base(exception, cancelled, userState) {
+        this.results = results;
+    }
+    
+    public byte[] dataReturned {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((byte[])(this.results[0]));
+        }
+    }
+    
+    public string errormessage {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[1]));
+        }
+    }
+    
+    public bool Result {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((bool)(this.results[2]));
+        }
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+public class ExportDatabaseInitializeCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+    
+    private object[] results;
+    
+    public ExportDatabaseInitializeCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+            base(exception, cancelled, userState) {
+        this.results = results;
+    }
+    
+    public string fileName {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[0]));
+        }
+    }
+    
+    public int fileLength {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((int)(this.results[1]));
+        }
+    }
+    
+    public byte[] dataReturned {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((byte[])(this.results[2]));
+        }
+    }
+    
+    public string errormessage {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[3]));
+        }
+    }
+    
+    public bool Result {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((bool)(this.results[4]));
+        }
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+public class ExportDatabaseChunkCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+    
+    private object[] results;
+    
+    public ExportDatabaseChunkCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+            base(exception, cancelled, userState) {
+        this.results = results;
+    }
+    
+    public byte[] dataReturned {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((byte[])(this.results[0]));
+        }
+    }
+    
+    public string errormessage {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[1]));
+        }
+    }
+    
+    public bool Result {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((bool)(this.results[2]));
+        }
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+public class ImportDatabaseCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+    
+    private object[] results;
+    
+    public ImportDatabaseCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+            base(exception, cancelled, userState) {
+        this.results = results;
+    }
+    
+    public string errormessage {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[0]));
+        }
+    }
+    
+    public bool Result {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((bool)(this.results[1]));
+        }
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+public class ImportTransactionsCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+    
+    private object[] results;
+    
+    public ImportTransactionsCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+            base(exception, cancelled, userState) {
+        this.results = results;
+    }
+    
+    public string errormessage {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[0]));
+        }
+    }
+    
+    public bool Result {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((bool)(this.results[1]));
+        }
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+public class GetItemPkgContentInJsonFormatCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+    
+    private object[] results;
+    
+    public GetItemPkgContentInJsonFormatCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+            base(exception, cancelled, userState) {
+        this.results = results;
+    }
+    
+    public string errorMessage {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[0]));
+        }
+    }
+    
+    public string Result {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[1]));
+        }
+    }
+}
+
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+public class PutSimplePhysicalCountDataCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+    
+    private object[] results;
+    
+    public PutSimplePhysicalCountDataCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+            base(exception, cancelled, userState) {
+        this.results = results;
+    }
+    
+    public string errorMessage {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[0]));
+        }
+    }
+    
+    public bool Result {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((bool)(this.results[1]));
+        }
+    }
+}

@@ -77,7 +77,6 @@ namespace Receiving
 			InitializeComponent();
 			NewItem = newItem;
 			Barcode.Text = barcode;
-			BindingContext = localItem;
 
 			if (newItem)
 			{
@@ -99,6 +98,7 @@ namespace Receiving
 					localItem = existingItem;
 				}
 			}
+			BindingContext = localItem;
 		}
 
 		private void Cancel_OnClicked(object sender, EventArgs e)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using LocalDataAccess;
 using SQLite;
 using Xamarin.Forms;
 
@@ -909,6 +910,18 @@ namespace Receiving
                 {
                     error = ex.Message;
                 }
+            }
+        }
+
+        /// <summary>
+        ///     Deletes the ClientCategory rows of one client and store with the given category name
+        /// </summary>
+        public static void DeleteCategoryByName(string client, string store, string category)
+        {
+            using (var conn = new SQLiteConnection(DbPathClient, true))
+            {
+                conn.Execute("DELETE FROM ClientCategory WHERE ClientNumber = ? AND StoreName = ? AND Category = ? ",
+                    client, store, category);
             }
         }
 

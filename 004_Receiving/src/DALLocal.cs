@@ -1470,9 +1470,7 @@ namespace Receiving
 
                 using (var DbConnectionLocal = DALLocal.DbConnectionLocal)
                 {
-                    // This creates the TransactionItem table, not TransactionItemPkgCount, which
-                    // this method reads and writes.
-                    DbConnectionLocal.CreateTable<TransactionItem>();
+                    DbConnectionLocal.CreateTable<TransactionItemPkgCount>();
 
                     if (!addOnly)
                     {

@@ -174,7 +174,7 @@ namespace Receiving
                     // to it shows no stale rows.
                     TransactionItemList.LineItemList.Clear();
                 }
-                TransactionItemList.LineItemList = DALLocal.GetLineItemsForInvoice(out var err, SelectedTransactionHeaderID);
+                TransactionItemList.LineItemList = DALLocal.GetLineItemsForInvoice(out var err, SelectedTransactionHeaderID, true);
                 LineItemView.ItemsSource = TransactionItemList.LineItemList;
                 decimal sumExtendedRetail;
                 var sumExtendedCost = CalculateSumExtendedCost(out sumExtendedRetail);
@@ -456,7 +456,7 @@ namespace Receiving
                 }
 
                 var title = "Select item:";
-                var popup = new ListPick(title, items, HandleBarcodeSelected, "", true);
+                var popup = new ListPick(title, items, HandleBarcodeSelected, "", true, false);
                 await Navigation.PushPopupAsync(popup,true); 
                 foreach (var itemPkg in itemsFound)
                 {

@@ -8,6 +8,7 @@ namespace Receiving
         Receiving,
         Return,
         Count,
-        Activate
+        Activate,
+        Sale
     }
 }

@@ -318,7 +318,7 @@ namespace Receiving
                 // replaced or increased.
                 DALLocal.AddUpdateResult AddResult = DALLocal.InsertUpdateTransactionCountByBarcode(out ErrString, SelectedTransactionHeaderID, LocalItem, MainSettings.AllScans);
 
-                if (AddResult == DALLocal.AddUpdateResult.Added)
+                if (AddResult == DALLocal.AddUpdateResult.Created)
                     Status.Text = "New Item created.";
                 else if (AddResult == DALLocal.AddUpdateResult.Updated)
                     Status.Text = "Item updated.";

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Collections.ObjectModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static Receiving.StoredItem;
 
 namespace Receiving
 {

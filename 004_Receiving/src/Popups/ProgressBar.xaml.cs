@@ -25,7 +25,7 @@ namespace Receiving.Popups
 
         protected override bool OnBackButtonPressed()
         {
-            Navigation.PopAsync();
+            Navigation.PopPopupAsync();
             return base.OnBackButtonPressed();
         }
 

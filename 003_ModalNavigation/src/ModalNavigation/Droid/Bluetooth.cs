@@ -2,6 +2,7 @@ using Android.Bluetooth;
 using Android.OS;
 using Java.IO;
 using Java.Util;
+using LocalDataAccess.Droid;
 using Receiving;
 using Receiving.Droid;
 using System;

@@ -7,6 +7,7 @@ using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+using Entry = Xamarin.Forms.Entry;
 [assembly: ExportRendererAttribute(typeof(Entry), typeof(ModalNavigation.Droid.ExportRenderer))]
 namespace ModalNavigation.Droid
 {

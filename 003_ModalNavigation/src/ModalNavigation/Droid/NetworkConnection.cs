@@ -3,6 +3,7 @@ using Android.Net;
 using Android.OS;
 using Receiving;
 using Xamarin.Forms;
+[assembly: Xamarin.Forms.Dependency(typeof(ModalNavigation.Droid.NetworkConnection))]
 
 namespace ModalNavigation.Droid
 {

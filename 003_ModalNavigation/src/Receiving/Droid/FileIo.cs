@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Security.Cryptography;
-using Mobile;
+[assembly: Xamarin.Forms.Dependency(typeof(Receiving.Droid.FileIo))]
 
 namespace Receiving.Droid
 {

@@ -119,6 +119,18 @@ namespace Receiving.Droid
             }
         }
 
+        /// <summary>
+        /// Shows an error in an alert over the given activity.
+        /// </summary>
+        public static void ShowError(string title, string message, Activity activity)
+        {
+            Android.App.AlertDialog alert = new Android.App.AlertDialog.Builder(activity).Create();
+            alert.SetTitle(title);
+            alert.SetMessage(message);
+            alert.SetButton("OK", (c, ev) => { });
+            alert.Show();
+        }
+
         #region Get Device name
         /// <summary>
         /// Returns a name for the device GET

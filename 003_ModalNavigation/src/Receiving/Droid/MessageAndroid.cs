@@ -15,6 +15,7 @@ using Xamarin.Forms;
 using System.ComponentModel;
 
 using Application = Android.App.Application;
+[assembly: Xamarin.Forms.Dependency(typeof(Receiving.Droid.MessageAndroid))]
 
 namespace Receiving.Droid
 {
@@ -53,7 +54,7 @@ namespace Receiving.Droid
         /// <param name="state">State.</param>
         public void SetScannerState(MainSettings.ScannerStateType state)
         {
-            ScannerClass.SetScannerState(state);
+            ScannerClass.SetScannerState((ScannerClass.ScannerStateType)state);
         }
 
         /// <summary>
@@ -72,7 +73,7 @@ namespace Receiving.Droid
                     Directory.CreateDirectory(path);
                 }
 
-                using (StreamWriter writer = new StreamWriter(Path.Combine(path, settingsFilename), true))
+                using (StreamWriter writer = new StreamWriter(Path.Combine(path, settingsFilename), false))
                 {
                     writer.WriteLine(value);
                 }

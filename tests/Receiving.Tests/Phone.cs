@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Android.Runtime;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Receiving.Tests
+{
+    /// <summary>
+    /// The app on the device stand-in, driven as the launcher's commands drive it, and the back
+    /// office stand-in on 127.0.0.1, one of each for the whole run.
+    /// </summary>
+    static class Phone
+    {
+        public static readonly string Folder = Temp("device");
+        public static readonly string BackOffice = Temp("backoffice");
+        public static readonly int Port = FreePort();
+        public static readonly string Url = "http://127.0.0.1:" + Port + "/ScannerWebService.asmx";
+        public const string Company = "Demo Market Co";
+        public const string CompanyId = "3f6b2c8e-1d4a-4e7b-9c2f-5a8d1e3b7c41";
+
+        static Phone()
+        {
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", "backoffice.json"), Path.Combine(BackOffice, "backoffice.json"));
+            ScannerWebService.Program.Start(Port, BackOffice);
+            Environment.SetEnvironmentVariable("RECEIVING_DEVICE_DIR", Folder);
+        }
+
+        static string Temp(string name)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "receiving-tests-" + Guid.NewGuid().ToString("N"), name);
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
+        static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>
+        /// Starts the app on the device folder, as the launcher does.
+        /// </summary>
+        public static void Start(string model = "RS30")
+        {
+            Environment.SetEnvironmentVariable("RECEIVING_DEVICE_MODEL", model);
+            AndroidHost.Start();
+        }
+
+        public static string Screen => string.Join("\n", AndroidHost.Screen());
+
+        public static void Do(string command) => AndroidHost.Do(command);
+
+        public static void Tap(string text) => Do("tap " + text);
+
+        public static void Back() => Do("back");
+
+        /// <summary>
+        /// Types into the entry on the line holding the text (an entry's placeholder or value).
+        /// </summary>
+        public static void Type(string text, string value) => Do("type " + Line(text) + " " + value);
+
+        public static void Pick(string text, int index) => Do("pick " + Line(text) + " " + index);
+
+        public static int Line(string text)
+        {
+            int index = Array.FindIndex(AndroidHost.Screen(), l => l.Contains(text, StringComparison.OrdinalIgnoreCase));
+            if (index < 1)
+            {
+                throw new InvalidOperationException("No line with " + text + " in\n" + Screen);
+            }
+            return index;
+        }
+
+        /// <summary>
+        /// Runs the app until the screen shows the text; false after the timeout.
+        /// </summary>
+        public static bool Shows(string text, int seconds = 20) =>
+            AndroidHost.RunUntil(() => Screen.Contains(text, StringComparison.OrdinalIgnoreCase), TimeSpan.FromSeconds(seconds));
+
+        public static bool Printed(string text) => AndroidHost.Output.Any(l => l.Contains(text));
+    }
+}
