@@ -9,10 +9,10 @@ namespace Receiving.Tests
         [Fact]
         public void EveryMenuEntryOpensAndGoesBack()
         {
-            Phone.Start();
+            Phone.Ready();
             foreach (var (entry, title) in new[]
             {
-                ("Receiving", "== Invoices =="), ("Inquiry", "== Inquiry =="), ("Physical Count", "== PhysicalCount =="),
+                ("Receiving", "== Invoices =="), ("Inquiry", "== Inquiry =="), ("Physical Count", "== GetShift =="),
                 ("Simple Count", "== SimplePhysicalCount =="), ("Lottery", "== LotteryMenu =="), ("Upload", "== UploadForm =="),
                 ("Settings", "== Settings ==")
             })
@@ -21,6 +21,11 @@ namespace Receiving.Tests
                 Phone.Tap("[button] " + entry);
                 Assert.StartsWith(title, Phone.Screen);
                 Phone.Back();
+                if (title == "== GetShift ==")
+                {
+                    Assert.StartsWith("== PhysicalCount ==", Phone.Screen);
+                    Phone.Back();
+                }
                 Assert.StartsWith("== Menu ==", Phone.Screen);
             }
         }
@@ -28,23 +33,23 @@ namespace Receiving.Tests
         [Fact]
         public void ThePopupsAndHistoriesOpen()
         {
-            Phone.Start();
+            Phone.Ready();
             Phone.Tap("Inquiry");
             Phone.Tap("Find");
             Assert.StartsWith("== FindPopup ==", Phone.Screen);
-            Phone.Back();
-            Phone.Back();
+            Phone.BackToMenu();
 
             Assert.True(Phone.Shows("[button] Physical Count"));
             Phone.Tap("Physical Count");
+            Phone.Back();
             Phone.Tap("History");
             Assert.StartsWith("== Count History ==", Phone.Screen);
-            Phone.Back();
-            Phone.Back();
+            Phone.BackToMenu();
 
             Assert.True(Phone.Shows("[button] Lottery"));
             Phone.Tap("[button] Lottery");
             Phone.Tap("Lottery Receipt");
+            Phone.Back();
             Phone.Tap("History");
             Assert.StartsWith("== Lottery History ==", Phone.Screen);
         }
@@ -59,11 +64,16 @@ namespace Receiving.Tests
                 db.Insert(new Version { VersionNumber = 9.9m });
             }
             Phone.Start();
-            Assert.True(MasterDAL.OverwriteDB(built, out string error, MasterDAL.MasterName));
+            string url = MainSettings.WebServiceUrl;
+            MainSettings.WebServiceUrl = "http://127.0.0.1:1/ScannerWebService.asmx";
+            MainSettings.Save(out string error);
+            Assert.True(MasterDAL.OverwriteDB(built, out error, MasterDAL.MasterName));
             Phone.Tap("Refresh Master");
             Phone.Tap("Abort");
             Assert.StartsWith("== Incorrect Version ==", Phone.Screen);
             Assert.Contains("version 1.5", Phone.Screen);
+            MainSettings.WebServiceUrl = url;
+            MainSettings.Save(out error);
             File.Delete(MasterDAL.DBFilePath);
         }
     }

@@ -58,9 +58,27 @@ namespace Receiving.Tests
 
         public static void Do(string command) => AndroidHost.Do(command);
 
-        public static void Tap(string text) => Do("tap " + text);
+        /// <summary>
+        /// Taps the first line holding the text, once it is enabled.
+        /// </summary>
+        public static void Tap(string text)
+        {
+            AndroidHost.RunUntil(() => AndroidHost.Screen().Any(l => l.Contains(text, StringComparison.OrdinalIgnoreCase) && !l.Contains(", disabled]")), TimeSpan.FromSeconds(5));
+            Do("tap " + text);
+        }
 
         public static void Back() => Do("back");
+
+        /// <summary>
+        /// Presses back until the menu shows.
+        /// </summary>
+        public static void BackToMenu()
+        {
+            for (int i = 0; i < 6 && !Screen.StartsWith("== Menu =="); i++)
+            {
+                Back();
+            }
+        }
 
         /// <summary>
         /// Types into the entry on the line holding the text (an entry's placeholder or value).
@@ -68,6 +86,43 @@ namespace Receiving.Tests
         public static void Type(string text, string value) => Do("type " + Line(text) + " " + value);
 
         public static void Pick(string text, int index) => Do("pick " + Line(text) + " " + index);
+
+        /// <summary>
+        /// Picks the item with the given text in the picker whose line holds the picker's title.
+        /// </summary>
+        public static void Choose(string picker, string item)
+        {
+            string line = AndroidHost.Screen()[Line(picker)];
+            string items = line.Substring(line.IndexOf('{') + 1).TrimEnd('}');
+            string choice = items.Split(" | ").First(i => i.Substring(i.IndexOf(' ') + 1) == item);
+            Pick(picker, int.Parse(choice.Substring(0, choice.IndexOf(' '))));
+        }
+
+        /// <summary>
+        /// Signs on in Settings, chooses the sample company and store, and refreshes the master,
+        /// unless that was done already.
+        /// </summary>
+        public static void Ready()
+        {
+            Start();
+            if (MainSettings.selectedStore?.Name == "Main Street" && MasterDAL.GetVersion(out string error) == 1.5m)
+            {
+                return;
+            }
+            Tap("Settings");
+            Type("[entry]", Url);
+            Type("(User)", "demo");
+            Type("(Password)", "demo");
+            Tap("Sign On");
+            Shows(Company);
+            Choose("Company:", Company);
+            Shows("Main Street");
+            Choose("Store:", "Main Street");
+            Back();
+            Tap("Refresh Master");
+            Shows("[button] Ok");
+            Tap("[button] Ok");
+        }
 
         public static int Line(string text)
         {
