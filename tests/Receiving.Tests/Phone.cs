@@ -81,9 +81,11 @@ namespace Receiving.Tests
         }
 
         /// <summary>
-        /// Types into the entry on the line holding the text (an entry's placeholder or value).
+        /// Types into the first entry at or below the line holding the text (a prompt, or an entry's
+        /// placeholder or value).
         /// </summary>
-        public static void Type(string text, string value) => Do("type " + Line(text) + " " + value);
+        public static void Type(string text, string value) =>
+            Do("type " + Array.FindIndex(AndroidHost.Screen(), Line(text), l => l.Contains("[entry")) + " " + value);
 
         public static void Pick(string text, int index) => Do("pick " + Line(text) + " " + index);
 
@@ -122,6 +124,16 @@ namespace Receiving.Tests
             Tap("Refresh Master");
             Shows("[button] Ok");
             Tap("[button] Ok");
+        }
+
+        /// <summary>
+        /// Taps the first line holding the text in the list row of the line holding the anchor.
+        /// </summary>
+        public static void TapAfter(string anchor, string text)
+        {
+            string[] screen = AndroidHost.Screen();
+            int row = Array.FindLastIndex(screen, Line(anchor), l => l.Contains("[row]"));
+            Do("tap " + Array.FindIndex(screen, row, l => l.Contains(text, StringComparison.OrdinalIgnoreCase)));
         }
 
         public static int Line(string text)

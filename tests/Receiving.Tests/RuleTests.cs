@@ -1,0 +1,40 @@
+using System.Collections.ObjectModel;
+using Xunit;
+
+namespace Receiving.Tests
+{
+    /// <summary>
+    /// The rules the invoice screens rest on.
+    /// </summary>
+    public class RuleTests
+    {
+        const string Valley = "5c1e8a2b-7d3f-4a9e-b1c6-2e8f4a7d9b13";
+
+        [Fact]
+        public void ABarcodeIsOneNoneOrSeveralOfTheVendorsPackages()
+        {
+            Phone.Ready();
+            var lines = new ObservableCollection<TransactionItem> { new TransactionItem { HeaderId = 5, Barcode = "074123001015", OrderNumber = "BC12", PurchaseQty = 24 } };
+
+            Assert.Equal(ProcessBarcode.BarcodeStatus.OneFound, ProcessBarcode.DetermineBarcodeStatus("074123001015", lines, Valley, 5, out var local, out var vendorItems));
+            Assert.Single(local);
+            Assert.Equal("BC12", vendorItems[0].OrderNumber);
+            Assert.True(ProcessBarcode.IsBarcodeLocal("BC12", 24, 5, lines, out var found));
+            Assert.False(ProcessBarcode.IsBarcodeLocal("BC12", 12, 5, lines, out found));
+
+            Assert.Equal(ProcessBarcode.BarcodeStatus.MultipleFound, ProcessBarcode.DetermineBarcodeStatus("074123003033", lines, Valley, 5, out local, out vendorItems));
+            Assert.Equal(new[] { "BW24", "BW12" }, new[] { vendorItems[0].OrderNumber, vendorItems[1].OrderNumber });
+            Assert.Equal(ProcessBarcode.BarcodeStatus.NoneFound, ProcessBarcode.DetermineBarcodeStatus("033888001043", lines, Valley, 5, out local, out vendorItems));
+            Assert.Equal(ProcessBarcode.BarcodeStatus.Ignore, ProcessBarcode.DetermineBarcodeStatus(" ", lines, Valley, 5, out local, out vendorItems));
+        }
+
+        [Fact]
+        public void GpIsOnTheRetailOfAPurchasePackLessRebates()
+        {
+            Assert.Equal(25m, GPCalculations.CalculateGP(12, 1, 9, 0, 1));
+            Assert.Equal(50m, GPCalculations.CalculateGP(12, 0, 9, 3, 1));
+            Assert.Equal(0m, GPCalculations.CalculateGP(12, 1, 9, 0, 0));
+            Assert.Equal("33.33", GPCalculations.SimpleCalculateGPString(2, 3));
+        }
+    }
+}
