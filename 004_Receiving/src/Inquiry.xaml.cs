@@ -128,6 +128,8 @@ namespace Receiving
 
         public void InquiryStart()
         {
+            // Each rebuild registers its names again, so it needs a fresh name scope.
+            SetValue(Xamarin.Forms.Internals.NameScope.NameScopeProperty, new Xamarin.Forms.Internals.NameScope());
             InitializeComponent();
 
             SetInitialState();

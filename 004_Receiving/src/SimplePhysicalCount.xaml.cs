@@ -69,6 +69,8 @@ namespace Receiving
             // The page is rebuilt every time it appears, so controls and their state start fresh
             // on each visit; the find popup created in the constructor keeps its reference to this
             // page.
+            // Each rebuild registers its names again, so it needs a fresh name scope.
+            SetValue(Xamarin.Forms.Internals.NameScope.NameScopeProperty, new Xamarin.Forms.Internals.NameScope());
             InitializeComponent();
             string message;
             MainSettings.Load(out message);

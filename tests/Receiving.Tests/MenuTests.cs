@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using SQLite;
 using Xunit;
 
@@ -10,12 +11,14 @@ namespace Receiving.Tests
         public void EveryMenuEntryOpensAndGoesBack()
         {
             Phone.Ready();
-            foreach (var (entry, title) in new[]
+            int logged = DALLocal.GetLog(out string error).Count;
+            var entries = new[]
             {
                 ("Receiving", "== Invoices =="), ("Inquiry", "== Inquiry =="), ("Physical Count", "== GetShift =="),
                 ("Simple Count", "== SimplePhysicalCount =="), ("Lottery", "== LotteryMenu =="), ("Upload", "== UploadForm =="),
                 ("Settings", "== Settings ==")
-            })
+            };
+            foreach (var (entry, title) in entries.Concat(entries))
             {
                 Assert.True(Phone.Shows("[button] " + entry), entry);
                 Phone.Tap("[button] " + entry);
@@ -28,6 +31,7 @@ namespace Receiving.Tests
                 }
                 Assert.StartsWith("== Menu ==", Phone.Screen);
             }
+            Assert.Equal(logged, DALLocal.GetLog(out error).Count);
         }
 
         [Fact]
