@@ -30,13 +30,23 @@ namespace Receiving
                 Text = "Select Device:",
             }; 
 
+            Button connect = new Button { Text = "Connect" };
+            connect.SetBinding(Button.IsEnabledProperty, "IsConnectEnabled");
+            connect.Clicked += (s, e) => ((BlueToothModel)BindingContext).SetConnected(true);
+
+            Button disconnect = new Button { Text = "Disconnect" };
+            disconnect.SetBinding(Button.IsEnabledProperty, "IsDisconnectEnabled");
+            disconnect.Clicked += (s, e) => ((BlueToothModel)BindingContext).SetConnected(false);
+
             int topPadding = 0;
 
             Content = new StackLayout
             {
                 Children = {
                              pickerLabel,
-                             picker
+                             picker,
+                             connect,
+                             disconnect
                             },
                 Padding = new Thickness(0, topPadding, 0, 0)
             };

@@ -56,6 +56,7 @@ namespace Receiving
                 _selectedBthDevice = MainSettings.BlueToothPrinterSelected = value;
                 string result;
                 MainSettings.Save(out result);
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(string.Empty));
             }
         }
         private bool _isConnected { get; set; } = false;
@@ -121,6 +122,24 @@ namespace Receiving
             }
         }
         public ObservableCollection<string> ListOfDevices { get; set; } = new ObservableCollection<string>();
+
+        /// <summary>
+        /// Connecting hands the selected printer an empty label, as Resume does; disconnecting
+        /// cancels printing, as Sleep does.
+        /// </summary>
+        public void SetConnected(bool connected)
+        {
+            if (connected)
+            {
+                DependencyService.Get<IBlueTooth>().PrintLabelInterface(SelectedBthDevice, "", _sleepTime);
+            }
+            else
+            {
+                DependencyService.Get<IBlueTooth>().Cancel();
+            }
+            _isConnected = connected;
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(string.Empty));
+        }
         public BlueToothModel()
         {
             //this is for the app backround receive to stop printing.

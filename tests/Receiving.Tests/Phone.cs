@@ -127,13 +127,15 @@ namespace Receiving.Tests
         }
 
         /// <summary>
-        /// Taps the first line holding the text in the list row of the line holding the anchor.
+        /// Taps the first line holding the text in the list row of the line holding the anchor, or
+        /// below the anchor outside lists.
         /// </summary>
         public static void TapAfter(string anchor, string text)
         {
             string[] screen = AndroidHost.Screen();
-            int row = Array.FindLastIndex(screen, Line(anchor), l => l.Contains("[row]"));
-            Do("tap " + Array.FindIndex(screen, row, l => l.Contains(text, StringComparison.OrdinalIgnoreCase)));
+            int line = Line(anchor);
+            int row = Array.FindLastIndex(screen, line, l => l.Contains("[row]"));
+            Do("tap " + Array.FindIndex(screen, row < 0 ? line : row, l => l.Contains(text, StringComparison.OrdinalIgnoreCase)));
         }
 
         public static int Line(string text)

@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Linq;
 using Xunit;
 
 namespace Receiving.Tests
@@ -26,6 +27,51 @@ namespace Receiving.Tests
             Assert.Equal(new[] { "BW24", "BW12" }, new[] { vendorItems[0].OrderNumber, vendorItems[1].OrderNumber });
             Assert.Equal(ProcessBarcode.BarcodeStatus.NoneFound, ProcessBarcode.DetermineBarcodeStatus("033888001043", lines, Valley, 5, out local, out vendorItems));
             Assert.Equal(ProcessBarcode.BarcodeStatus.Ignore, ProcessBarcode.DetermineBarcodeStatus(" ", lines, Valley, 5, out local, out vendorItems));
+        }
+
+        [Fact]
+        public void AllScansKeepsEachCountWhereOtherwiseTheyAddUp()
+        {
+            Phone.Ready();
+            Phone.Tap("Settings");
+            Phone.TapAfter("All Scans", "[switch] off");
+            Phone.Back();
+            try
+            {
+                Phone.Tap("Physical Count");
+                Phone.Type("[entry]", "1");
+                Phone.Do("scan 033888002057");
+                Phone.Type("Count:", "5");
+                Phone.Do("scan 033888002057");
+                Phone.Type("Count:", "3");
+                var header = DALLocal.GetAllInvoices(out string error, "PhysicalCount").Single();
+                Assert.Equal(new[] { 5m, 3m }, DALLocal.GetCountsForInvoice(out error, header.HeaderId, true).Where(c => c.Barcode == "033888002057").Select(c => c.Count));
+            }
+            finally
+            {
+                MainSettings.AllScans = false;
+                MainSettings.Save(out string error);
+            }
+        }
+
+        [Fact]
+        public void APriceChangeIsKeptOncePerItem()
+        {
+            Phone.Start();
+            DALLocal.InsertUpdatePriceChange(out string error, 900, new TransactionPriceChange { ItemPkgID = "P900", Price = 1 });
+            Assert.Equal(DALLocal.AddUpdateResult.Updated, DALLocal.InsertUpdatePriceChange(out error, 900, new TransactionPriceChange { ItemPkgID = "P900", Price = 2 }));
+            Assert.Equal(2m, DALLocal.FindExistingPriceChange(out error, "P900").Single().Price);
+        }
+
+        [Fact]
+        public void TheLabelCarriesStoreBarcodePriceAndName()
+        {
+            string label = LabelPrint.MakeMyZPLLabel("Main Street", "Candy Bar", "033888002057", "$1.19", "upc a");
+            Assert.Contains("^FDStore:Main Street", label);
+            Assert.Contains("^BUN,120\r\n^FD033888002057^FS", label);
+            Assert.Contains("^FD$1.19^FS", label);
+            Assert.Contains("^FDCandy Bar^FS", label);
+            Assert.Contains("^FO120,70,120", LabelPrint.MakeMyZPLLabel("S", "N", "1", "$1", "QR"));
         }
 
         [Fact]
