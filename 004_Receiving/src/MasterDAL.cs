@@ -1233,6 +1233,8 @@ namespace Receiving
         public static Boolean OverwriteDB(String sourceDatabasePath, out String errorMessage, string filename)
         {
             string destinationDatabasePath = DependencyService.Get<IFileIO>().GetDatabasePath(filename);
+            // The pooled async connection to the old file is closed, or it would go on using it.
+            new SQLiteAsyncConnection(destinationDatabasePath).CloseAsync().Wait();
             if (DependencyService.Get<IFileIO>().FileExists(destinationDatabasePath))
             {
                 try

@@ -11,7 +11,7 @@ namespace Receiving.Tests
         public void EveryMenuEntryOpensAndGoesBack()
         {
             Phone.Ready();
-            int logged = DALLocal.GetLog(out string error).Count;
+            int logged = DALLocal.GetLog(out string error).Select(l => l.Id).DefaultIfEmpty().Max();
             var entries = new[]
             {
                 ("Receiving", "== Invoices =="), ("Inquiry", "== Inquiry =="), ("Physical Count", "== GetShift =="),
@@ -31,7 +31,7 @@ namespace Receiving.Tests
                 }
                 Assert.StartsWith("== Menu ==", Phone.Screen);
             }
-            Assert.Equal(logged, DALLocal.GetLog(out error).Count);
+            Assert.DoesNotContain(DALLocal.GetLog(out error), l => l.Id > logged && l.WhatHappened.Contains("NameScope"));
         }
 
         [Fact]

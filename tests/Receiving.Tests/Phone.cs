@@ -107,12 +107,14 @@ namespace Receiving.Tests
         public static void Ready()
         {
             Start();
-            if (MainSettings.selectedStore?.Name == "Main Street" && MasterDAL.GetVersion(out string error) == 1.5m)
+            MainSettings.WebServiceUrl = Url;
+            MainSettings.AllScans = false;
+            MainSettings.Save(out string error);
+            if (MainSettings.selectedStore?.Name == "Main Street" && MasterDAL.GetVersion(out error) == 1.5m)
             {
                 return;
             }
             Tap("Settings");
-            Type("[entry]", Url);
             Type("(User)", "demo");
             Type("(Password)", "demo");
             Tap("Sign On");

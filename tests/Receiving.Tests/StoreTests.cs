@@ -76,6 +76,12 @@ namespace Receiving.Tests
         [Fact]
         public void SimpleCountCountsListedItemsForTheStore()
         {
+            // Items got again after a refresh replace the ones got before it.
+            Phone.Tap("Get Items");
+            Phone.Tap("Ok");
+            Phone.Tap("Refresh Master");
+            Phone.Shows("[button] Ok");
+            Phone.Tap("[button] Ok");
             Phone.Tap("Get Items");
             Phone.Tap("Ok");
             Phone.Tap("Simple Count");
