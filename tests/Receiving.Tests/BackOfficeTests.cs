@@ -11,8 +11,6 @@ namespace Receiving.Tests
     /// </summary>
     public class BackOfficeTests
     {
-        static string[] Received => Directory.GetFiles(Path.Combine(Phone.BackOffice, "Received"));
-
         [Fact]
         public void SettingsSignOnAndRefreshBringTheCompanysMaster()
         {
@@ -56,7 +54,7 @@ namespace Receiving.Tests
             Phone.Tap("Upload");
             Phone.Tap("[button] Upload");
             Assert.True(Phone.Shows("== Menu =="));
-            string sent = File.ReadAllText(Received.Last(f => f.Contains("_Transactions_")));
+            string sent = File.ReadAllText(Phone.Received("_Transactions_"));
             Assert.Contains("\"InvoiceNumber\":\"UP-7\"", sent);
             Assert.DoesNotContain(DALLocal.GetAllInvoices(out error), h => h.HeaderId == header.HeaderId);
         }
@@ -68,7 +66,7 @@ namespace Receiving.Tests
             Phone.Tap("Send Database");
             Assert.Contains("Database sent.", Phone.Screen);
             Phone.Tap("Ok");
-            Assert.Contains(Received, f => f.EndsWith("_101.sqlite"));
+            Assert.EndsWith("_101.sqlite", Phone.Received("_Database_"));
 
             Phone.Tap("Get Items");
             Assert.Contains("Items received.", Phone.Screen);
@@ -79,7 +77,7 @@ namespace Receiving.Tests
             Phone.Tap("Send Counts");
             Assert.Contains("Counts sent.", Phone.Screen);
             Phone.Tap("Ok");
-            var counts = JsonConvert.DeserializeObject<SimplePhysicalCountData[]>(File.ReadAllText(Received.Last(f => f.Contains("Main Street"))));
+            var counts = JsonConvert.DeserializeObject<SimplePhysicalCountData[]>(File.ReadAllText(Phone.Received("Main Street")));
             Assert.Contains(counts, c => c.Barcode == "033888002057" && c.Quantity == 4);
         }
 

@@ -157,5 +157,11 @@ namespace Receiving.Tests
             AndroidHost.RunUntil(() => Screen.Contains(text, StringComparison.OrdinalIgnoreCase), TimeSpan.FromSeconds(seconds));
 
         public static bool Printed(string text) => AndroidHost.Output.Any(l => l.Contains(text));
+
+        /// <summary>
+        /// The newest file the back office received whose name holds the text.
+        /// </summary>
+        public static string Received(string text) =>
+            Directory.GetFiles(Path.Combine(BackOffice, "Received")).Where(f => f.Contains(text)).OrderBy(f => f).Last();
     }
 }
