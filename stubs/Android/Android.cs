@@ -495,9 +495,13 @@ namespace Android.Widget
 
     public class Button : TextView
     {
-#pragma warning disable CS0067 // Views are not on the text screen, so nothing clicks them.
         public event EventHandler Click;
-#pragma warning restore CS0067
+
+        public bool PerformClick()
+        {
+            Click?.Invoke(this, EventArgs.Empty);
+            return Click != null;
+        }
     }
 }
 

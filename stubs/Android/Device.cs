@@ -20,7 +20,7 @@ namespace Android.Runtime
         static readonly string[] TypeNames = { "UPC A", "UPC E", "EAN8", "EAN13", "CODE39" };
         static readonly int[] Pa726Types = { 8, 9, 10, 11, 19 };
         static readonly sbyte[] Ea602Types = { 99, 69, 68, 100, 98 };
-        static bool pa726Started;
+        static bool pa726Started, pa726Sound;
 
         internal static bool Connected => System.Environment.GetEnvironmentVariable("RECEIVING_CONNECTED") != "0";
         static string Live => Model.ToUpper() == "PA726" || Model.ToUpper() == "EA602" ? Model.ToUpper() : "CipherLab";
@@ -43,7 +43,7 @@ namespace Android.Runtime
             System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", home);
             Com.Cipherlab.Barcode.ReaderManager.Instance = null;
             Android.Device.ScanManager.Reset();
-            pa726Started = false;
+            pa726Started = pa726Sound = false;
         }
 
         static string Env(string name, string fallback)
@@ -58,6 +58,10 @@ namespace Android.Runtime
             if (Live == "PA726" && intent.Action == "unitech.scanservice.start")
             {
                 pa726Started = intent.Extras.Get("close") as bool? == true;
+            }
+            if (Live == "PA726" && intent.Action == "unitech.scanservice.sound")
+            {
+                pa726Sound = intent.Extras.Get("sound") as bool? == true;
             }
         }
 
@@ -77,6 +81,10 @@ namespace Android.Runtime
             }
             else if (pa726Started)
             {
+                if (pa726Sound)
+                {
+                    AndroidHost.Print("[beep]");
+                }
                 AndroidHost.Broadcast(new Intent("unitech.scanservice.data").Put("text", code));
                 AndroidHost.Broadcast(new Intent("unitech.scanservice.datatype").Put("text", known < 0 ? 0 : Pa726Types[known]));
             }

@@ -104,9 +104,9 @@ namespace Receiving.Tests
         /// Signs on in Settings, chooses the sample company and store, and refreshes the master,
         /// unless that was done already.
         /// </summary>
-        public static void Ready()
+        public static void Ready(string model = "RS30")
         {
-            Start();
+            Start(model);
             MainSettings.WebServiceUrl = Url;
             MainSettings.AllScans = false;
             MainSettings.Save(out string error);

@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using Android.Runtime;
+using Receiving.Pages;
 using Xamarin.Forms;
 using Xunit;
 
@@ -8,26 +11,76 @@ namespace Receiving.Tests
     public class ScannerTests
     {
         /// <summary>
-        /// Each model's SDK, through ScannerClass and DataReceiver, delivers "code,type" under the
-        /// name of the scanner state, and nothing while the state is Off.
+        /// Each model's SDK, through ScannerClass and DataReceiver, brings the scan and its type to
+        /// the page on top, none while the app sleeps or the page has scanning off.
         /// </summary>
         [Theory]
         [InlineData("RS30")]
         [InlineData("PA726")]
         [InlineData("EA602")]
-        public void ScanReachesTheStateSubscriberOnEachModel(string model)
+        public void AScanReachesThePageOnTopOnEachModel(string model)
         {
-            Phone.Start(model);
-            var received = new List<string>();
-            MessagingCenter.Subscribe<string>(this, "Inquiry", code => received.Add(code));
-            var scanner = DependencyService.Get<IMessage>();
-
-            scanner.SetScannerState(MainSettings.ScannerStateType.Inquiry);
+            Phone.Ready(model);
+            Phone.Tap("Inquiry");
             Phone.Do("scan 074123001015 EAN13");
-            scanner.SetScannerState(MainSettings.ScannerStateType.Off);
-            Phone.Do("scan 033888001043");
+            Assert.Contains("Name: Cola 12oz Can", Phone.Screen);
+            Assert.Equal("EAN13", ScanPage.BarCodeType);
 
-            Assert.Equal(new[] { "074123001015,EAN13" }, received);
+            Phone.Do("sleep");
+            Phone.Do("scan 074123002029");
+            Assert.Contains("Name: Cola 12oz Can", Phone.Screen);
+            Phone.Do("resume");
+            Phone.Do("scan 074123002029");
+            Assert.Contains("Name: Cola 2L", Phone.Screen);
+
+            Phone.Tap("Find");
+            Phone.Do("scan 033888001043");
+            Phone.Tap("Cancel");
+            Assert.Contains("Name: Cola 2L", Phone.Screen);
+        }
+
+        class RecordingPage : ScanPage
+        {
+            public readonly List<string> Scans = new List<string>();
+
+            protected override void SetScanData(string barcode)
+            {
+                Scans.Add(barcode + "/" + BarCodeType);
+                if (Scans.Count == 1)
+                {
+                    SetData("again,EAN8");
+                }
+            }
+        }
+
+        [Fact]
+        public void AScanSplitsIntoCodeAndTypeAndOneArrivingDuringAnotherIsDropped()
+        {
+            Phone.Start();
+            var page = new RecordingPage();
+            page.SetData("111,UPC A");
+            page.SetData("222");
+            page.SetData("3,3,3");
+            Assert.Equal(new[] { "111/UPC A", "222/", "3/" }, page.Scans);
+        }
+
+        [Fact]
+        public void TheBeepChosenInSettingsReachesThePa726()
+        {
+            Phone.Ready("PA726");
+            int Beeps() => AndroidHost.Output.Count(l => l == "[beep]");
+            foreach (var (beep, sounds) in new[] { ("Mute", false), ("Default", true) })
+            {
+                Phone.Tap("Settings");
+                Phone.Tap("Beep Type");
+                Phone.Tap(beep);
+                Phone.Back();
+                Phone.Tap("Inquiry");
+                int before = Beeps();
+                Phone.Do("scan 074123001015");
+                Assert.Equal(sounds, Beeps() > before);
+                Phone.Back();
+            }
         }
 
         [Fact]
@@ -38,7 +91,7 @@ namespace Receiving.Tests
             MainSettings.BlueToothPrinterSelected = "ZQ520";
             LabelPrint.Print("^XA^FDlabel one^FS^XZ");
             string printer = Path.Combine(Phone.Folder, "printer-ZQ520.txt");
-            Assert.True(Android.Runtime.AndroidHost.RunUntil(() => File.Exists(printer) && File.ReadAllText(printer).Contains("label one"), System.TimeSpan.FromSeconds(10)));
+            Assert.True(AndroidHost.RunUntil(() => File.Exists(printer) && File.ReadAllText(printer).Contains("label one"), System.TimeSpan.FromSeconds(10)));
         }
     }
 }

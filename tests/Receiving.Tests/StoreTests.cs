@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Android.Runtime;
 using Xunit;
 
@@ -116,9 +117,9 @@ namespace Receiving.Tests
         }
 
         [Fact]
-        public void LoggedErrorsAreListedShownAndCleared()
+        public async Task LoggedErrorsAreListedShownAndCleared()
         {
-            DALLocal.Log("Test failure 42", "at Somewhere.Line(7)").Wait();
+            await DALLocal.Log("Test failure 42", "at Somewhere.Line(7)");
             Phone.Tap("Settings");
             Phone.Tap("View Log");
             Phone.Tap("Test failure 42");
