@@ -105,15 +105,15 @@ namespace Receiving.Tests
             Phone.Tap("Printer");
             Phone.Choose("Select a bluetooth device", "ZQ520");
             Phone.Tap("Connect");
-            Assert.StartsWith("== BlueToothSetup ==", Phone.Screen);
-            Phone.Back();
-            Phone.Tap("Test Print");
-            Assert.True(Printed("Bubble Yum JR WaterMelon Gum"));
-
+            Assert.True(AndroidHost.RunUntil(() => File.Exists(Printer), TimeSpan.FromSeconds(10)));
             File.Delete(Printer);
             Phone.Do("sleep");
             Phone.Do("resume");
             Assert.True(AndroidHost.RunUntil(() => File.Exists(Printer), TimeSpan.FromSeconds(10)));
+
+            Phone.Back();
+            Phone.Tap("Test Print");
+            Assert.True(Printed("Bubble Yum JR WaterMelon Gum"));
         }
 
         [Fact]
