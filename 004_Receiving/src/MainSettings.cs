@@ -37,7 +37,8 @@ public static class MainSettings
     public static bool? IsBackOffice;
     public static bool AllScans;
     public static string BlueToothPrinterSelected;
-    public static double Volume;
+    // The error sound's volume, the player's own 0.5 until one is chosen.
+    public static double Volume = 0.5;
     public static int BeepType;
     public static string SelectedVendor;
 

@@ -50,8 +50,10 @@ namespace Receiving
         public SettingsDetails()
         {
             Title = "Settings";
-            // An out-of-range index keeps the view model's company, so it starts as the saved one.
+            // The view model starts at -1 as the picker does, so choosing the first company
+            // reaches its setter; an out-of-range index keeps its company, the saved one.
             _companyViewModel.SelectedCompany = MainSettings.selectedCompany;
+            _companyViewModel.CompanySelectedIndex = -1;
             _companies.BindingContext = _companyViewModel;
             _companies.SetBinding(Picker.ItemsSourceProperty, "CompanyList");
             _companies.SetBinding(Picker.SelectedIndexProperty, "CompanySelectedIndex", BindingMode.TwoWay);

@@ -26,8 +26,8 @@ namespace Android.Runtime
         static string Live => Model.ToUpper() == "PA726" || Model.ToUpper() == "EA602" ? Model.ToUpper() : "CipherLab";
 
         // Reads the settings, makes the device folder and puts the app's Personal folder in it
-        // (.NET reads Personal as $XDG_DOCUMENTS_DIR, else $HOME/Documents); the SDKs start as
-        // after a boot.
+        // (.NET reads Personal as $XDG_DOCUMENTS_DIR, else $HOME/Documents); the SDKs and the
+        // audio player start as after a boot.
         internal static void Load()
         {
             Dir = Path.GetFullPath(Env("RECEIVING_DEVICE_DIR", Path.Combine(Directory.GetCurrentDirectory(), "device")));
@@ -38,12 +38,13 @@ namespace Android.Runtime
             string home = Path.Combine(Dir, "files", "home");
             Directory.CreateDirectory(home);
             Directory.CreateDirectory(Path.Combine(Dir, "Documents"));
-            Directory.CreateDirectory(Path.Combine(Dir, "sdcard"));
+            Directory.CreateDirectory(Path.Combine(Dir, "sdcard", "download"));
             System.Environment.SetEnvironmentVariable("HOME", home);
             System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", home);
             Com.Cipherlab.Barcode.ReaderManager.Instance = null;
             Android.Device.ScanManager.Reset();
             pa726Started = pa726Sound = false;
+            Plugin.SimpleAudioPlayer.CrossSimpleAudioPlayer.Current = new Plugin.SimpleAudioPlayer.AssetPlayer();
         }
 
         static string Env(string name, string fallback)

@@ -244,7 +244,8 @@ namespace Plugin.SimpleAudioPlayer
 {
     public static class CrossSimpleAudioPlayer
     {
-        public static Abstractions.ISimpleAudioPlayer Current { get; } = new AssetPlayer();
+        // A new player, at its own volume, each time the device boots.
+        public static Abstractions.ISimpleAudioPlayer Current { get; internal set; }
     }
 
     // Plays a sound from the app's Assets folder; the speaker is a line on the screen.

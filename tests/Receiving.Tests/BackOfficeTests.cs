@@ -15,6 +15,9 @@ namespace Receiving.Tests
         public void SettingsSignOnAndRefreshBringTheCompanysMaster()
         {
             Phone.Start();
+            // No company is chosen yet, as on a new device.
+            MainSettings.selectedCompany = null;
+            MainSettings.Save(out string error);
             Phone.Tap("Settings");
             Phone.Type("[entry]", Phone.Url);
             Phone.Tap("Test");
@@ -26,6 +29,9 @@ namespace Receiving.Tests
             Phone.Type("****", "demo");
             Phone.Tap("Sign On");
             Assert.True(Phone.Shows("Corner Shop Co | 1 Demo Market Co"));
+            Phone.Choose("Company:", "Corner Shop Co");
+            Assert.True(Phone.Shows("{0 Airport | 1 Downtown}"));
+            Assert.Contains("\"Name\":\"Corner Shop Co\"", File.ReadAllText(Path.Combine(Phone.Folder, "Documents", "settings.txt")));
             Phone.Choose("Company:", Phone.Company);
             Assert.True(Phone.Shows("{0 Hilltop | 1 Main Street | 2 Riverside}"));
             Phone.Choose("Store:", "Main Street");
@@ -38,7 +44,7 @@ namespace Receiving.Tests
             Assert.Contains("100%", Phone.Screen);
             Phone.Tap("[button] Ok");
             Assert.StartsWith("== Menu ==", Phone.Screen);
-            Assert.Equal(1.5m, MasterDAL.GetVersion(out string error));
+            Assert.Equal(1.5m, MasterDAL.GetVersion(out error));
             Assert.True(MainSettings.CurrentSettings.LotteryEnabled);
             Assert.Equal("Cola 12oz Can", MasterDAL.ItemPkgByBarcode("074123001015").Name);
         }

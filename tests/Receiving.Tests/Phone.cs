@@ -3,7 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using Android.Runtime;
+using ModalNavigation.Droid;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -52,6 +54,17 @@ namespace Receiving.Tests
         {
             Environment.SetEnvironmentVariable("RECEIVING_DEVICE_MODEL", model);
             AndroidHost.Start();
+        }
+
+        /// <summary>
+        /// Quits and starts again; the scanner's beep type, which a new process starts without, is
+        /// cleared first.
+        /// </summary>
+        public static void Restart(string model)
+        {
+            Do("quit");
+            typeof(ScannerClass).GetField("CurrentBeepType", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+            Start(model);
         }
 
         public static string Screen => string.Join("\n", AndroidHost.Screen());

@@ -65,20 +65,26 @@ namespace Receiving.Tests
         }
 
         [Fact]
-        public void TheBeepChosenInSettingsReachesThePa726()
+        public void TheBeepAndVolumeChosenInSettingsReachThePa726AfterARestart()
         {
             Phone.Ready("PA726");
             int Beeps() => AndroidHost.Output.Count(l => l == "[beep]");
-            foreach (var (beep, sounds) in new[] { ("Mute", false), ("Default", true) })
+            foreach (var (beep, sounds, volume) in new[] { ("Mute", false, "0.2"), ("Default", true, "0.8") })
             {
                 Phone.Tap("Settings");
                 Phone.Tap("Beep Type");
+                Phone.Tap("Volume");
+                Phone.Do("type 2 " + volume);
+                Phone.Back();
                 Phone.Tap(beep);
                 Phone.Back();
+                Phone.Restart("PA726");
                 Phone.Tap("Inquiry");
                 int before = Beeps();
                 Phone.Do("scan 074123001015");
                 Assert.Equal(sounds, Beeps() > before);
+                Phone.Do("scan 999");
+                Assert.Equal("[sound] error.wav " + volume, AndroidHost.Output.Last(l => l.StartsWith("[sound]")));
                 Phone.Back();
             }
         }

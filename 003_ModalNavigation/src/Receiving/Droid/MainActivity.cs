@@ -35,6 +35,8 @@ namespace Receiving.Droid
 
             ScannerClass.ScannerState = ScannerClass.ScannerStateType.Off;
             DependencyService.Get<IMessage>().LoadSounds();
+            DependencyService.Get<IMessage>().SetVolume(MainSettings.Volume);
+            DependencyService.Get<IMessage>().UpdateScannerSound(MainSettings.BeepType);
             GetDeviceName();
             LoadApplication(new App());
         }
