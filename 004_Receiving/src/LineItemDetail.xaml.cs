@@ -146,8 +146,8 @@ namespace Receiving
                 // than by a scan.
                 thisItem = ProcessBarcode.BuildTransactionFromVendor(vendorItem, "", SelectedTransactionHeaderID);
                 LocalItem = thisItem;
-                QuantityOnTextChanged();
                 RefreshValues();
+                QuantityOnTextChanged();
                 return;
             }
 
@@ -389,6 +389,7 @@ namespace Receiving
             VendorItemPrompt.Text = "VendorItem: " + Left(LocalItem.OrderNumber, 25);
             PurchQtyPrompt.Text = "PurchaseQty: " + LocalItem.PurchaseQty;
             PurchaseQty.Text = LocalItem.PurchaseQty.ToString();
+            SellQty.Text = LocalItem.SellQty.ToString();
 
             // A zero quantity shows an empty entry, so a count can be typed without first clearing
             // a 0.

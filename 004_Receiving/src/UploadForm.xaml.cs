@@ -227,7 +227,7 @@ namespace Receiving
                             Task.Run(async () => { await DALLocal.Log("Error serializing Sending Transactions for Upload " + e.Message, e.StackTrace); });
                         }
                     }
-                    else { DependencyService.Get<IMessage>().ShortAlert("Nothing to upload."); }
+                    else { DependencyService.Get<IMessage>().ShortAlert("Nothing to upload."); AfterUpload(); }
 
                 }
                 catch (Exception e)
@@ -236,7 +236,7 @@ namespace Receiving
                     Task.Run(async () => { await DALLocal.Log("Error with Upload " + e.Message, e.StackTrace); });
                     return;
                 }
-            } else { DependencyService.Get<IMessage>().ShortAlert("Nothing to upload."); }
+            } else { DependencyService.Get<IMessage>().ShortAlert("Nothing to upload."); AfterUpload(); }
 
         }
         //--------------------------------------------------------------
@@ -361,8 +361,8 @@ namespace Receiving
         //-------------------------------------------------------------------------
         private void UploadButton_Clicked(object sender, EventArgs e)
         {
-            // DoUpload never re-enables the button on any path, including "Nothing to upload" and
-            // errors. Only AfterUpload does.
+            // DoUpload re-enables the button itself only after "Nothing to upload", the portal
+            // through AfterUpload once the upload ends, and after other errors it stays disabled.
             UploadButton.IsEnabled = false;
 
             DoUpload();

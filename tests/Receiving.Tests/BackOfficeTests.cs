@@ -63,6 +63,11 @@ namespace Receiving.Tests
             string sent = File.ReadAllText(Phone.Received("_Transactions_"));
             Assert.Contains("\"InvoiceNumber\":\"UP-7\"", sent);
             Assert.DoesNotContain(DALLocal.GetAllInvoices(out error), h => h.HeaderId == header.HeaderId);
+
+            Phone.Tap("Upload");
+            Phone.Tap("[button] Upload");
+            Assert.True(Phone.Printed("[toast] Nothing to upload."));
+            Assert.Contains("[button] Upload", Phone.Screen);
         }
 
         [Fact]

@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using Android.Runtime;
 using ModalNavigation.Droid;
+using Receiving.Pages;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -23,6 +24,9 @@ namespace Receiving.Tests
         public static readonly string Url = "http://127.0.0.1:" + Port + "/ScannerWebService.asmx";
         public const string Company = "Demo Market Co";
         public const string CompanyId = "3f6b2c8e-1d4a-4e7b-9c2f-5a8d1e3b7c41";
+        static readonly (FieldInfo, object)[] Fresh = new[] { typeof(ScannerClass), typeof(ScanPage) }
+            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly))
+            .Select(f => (f, f.GetValue(null))).ToArray();
 
         static Phone()
         {
@@ -57,13 +61,16 @@ namespace Receiving.Tests
         }
 
         /// <summary>
-        /// Quits and starts again; the scanner's beep type, which a new process starts without, is
-        /// cleared first.
+        /// Quits and starts again as a new process: the statics of the scanner and of the scan page
+        /// get back the values they had before the first start.
         /// </summary>
-        public static void Restart(string model)
+        public static void Restart(string model = "RS30")
         {
             Do("quit");
-            typeof(ScannerClass).GetField("CurrentBeepType", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+            foreach (var (field, value) in Fresh)
+            {
+                field.SetValue(null, value);
+            }
             Start(model);
         }
 

@@ -94,6 +94,12 @@ namespace Receiving.Tests
             Phone.Tap("[switch] off");
             Phone.Type("[entry]", "BEN");
             Assert.Contains("Name: Energy Drink 16oz", Phone.Screen);
+            Phone.Tap("Find");
+            Phone.Tap("[switch] off");
+            Phone.Type("[entry]", "BC2L");
+            Phone.Type("Quantity:", "2");
+            var cola = DALLocal.GetLineItemsForInvoice(out string error, Invoice("L-51").HeaderId, true).Single(l => l.OrderNumber == "BC2L");
+            Assert.Equal((10m, 2.49m, 39.84m), (cola.Cost, cola.Price, cola.ExtendedRetail));
             Phone.Back();
 
             Phone.Do("scan 074123001015");
@@ -148,6 +154,19 @@ namespace Receiving.Tests
             var line = DALLocal.GetLineItemsForInvoice(out string error, Invoice("N-71").HeaderId, true).Single();
             Assert.Equal(("Gum Pack", "000000000017", 3m, true), (line.Name, line.Barcode, line.Quantity, line.NewItemFlag));
             Assert.Contains("Gum Pack", Phone.Screen);
+
+            Phone.Tap("[row]");
+            Phone.Do("scan 000000000024");
+            Phone.Tap("[button] Yes");
+            Phone.Type("Name:", "Mint Tin");
+            Phone.Type("SellQty:", "2");
+            Phone.Type("Cost:", "1");
+            Phone.Type("Ret:", "3");
+            Phone.Type(". Qty:", "4");
+            Phone.Tap("[button] Ok");
+            Phone.Tap("[button] Ok");
+            var mints = DALLocal.GetLineItemsForInvoice(out error, Invoice("N-71").HeaderId, true).Single(l => l.Name == "Mint Tin");
+            Assert.Equal((2m, 6m), (mints.SellQty, mints.ExtendedRetail));
         }
 
         [Fact]

@@ -27,8 +27,10 @@ namespace Receiving.Tests
         {
             MainSettings.BlueToothPrinterSelected = "ZQ520";
             MainSettings.Save(out string error);
+            Phone.Restart();
             Phone.Tap("Inquiry");
-            Phone.Do("scan 074123001015");
+            Phone.Tap("Find");
+            Phone.Type("[entry]", "074123001015");
             Assert.Contains("Name: Cola 12oz Can", Phone.Screen);
             Phone.Tap("more.png");
             Assert.Contains("Name: Cola 12oz 6 Pack", Phone.Screen);

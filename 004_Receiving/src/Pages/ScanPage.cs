@@ -24,7 +24,7 @@ namespace Receiving.Pages
 		}
 		static string SenderScreen = null;
 		static bool AlreadyScanning = false;
-		public static string BarCodeType;
+		public static string BarCodeType = "";
 
 		protected override void OnAppearing()
 		{
