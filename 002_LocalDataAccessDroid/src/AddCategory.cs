@@ -76,9 +76,8 @@ namespace LocalDataAccess.Droid
         /// </param>
         private async void mBtnSelectionCompleted_Click(object sender, EventArgs e)
         {
-            // Only an exactly empty field is rejected here; whitespace-only text passes and is
-            // trimmed to an empty category.
-            if (this.mCategoryText.Text == "")
+            // An empty or whitespace-only field is rejected here.
+            if (this.mCategoryText.Text.Trim() == "")
             {
                 this.mCategoryText.Error = Resources.GetString(Resource.String.enter_valid_category);
                 return;

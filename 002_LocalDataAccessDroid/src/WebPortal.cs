@@ -121,11 +121,12 @@ namespace LocalDataAccess.Droid
         private void ImportMasterCompleted(Object sender, ExportDatabaseCompletedEventArgs exportDatabaseEventArgs)
         {
             bool usedSuccessful = false;
+            string errorMessage1 = null;
             try
             {
                 if (exportDatabaseEventArgs.Error != null)
                 {
-                    string errorMessage1 = exportDatabaseEventArgs.Error.Message;
+                    errorMessage1 = exportDatabaseEventArgs.Error.Message;
                 }
                 else if (exportDatabaseEventArgs.Cancelled)
                 {
@@ -133,6 +134,7 @@ namespace LocalDataAccess.Droid
                 else
                 {
                     usedSuccessful = !exportDatabaseEventArgs.errorFound;
+                    errorMessage1 = exportDatabaseEventArgs.errorMessage;
                 }
 
                 if (usedSuccessful)
@@ -145,6 +147,8 @@ namespace LocalDataAccess.Droid
                     catch (Exception exT)
                     {
                         Toast.MakeText(Android.App.Application.Context, "Unable to write out temp file " + exT.Message, ToastLength.Long).Show();
+                        System.IO.File.Delete(tempPath);
+                        return;
 
 
                     }
@@ -159,6 +163,7 @@ namespace LocalDataAccess.Droid
                             Toast.MakeText(Android.App.Application.Context, "Unable to overwrite existing db " + errorMessage, ToastLength.Long).Show();
                         });
 #pragma warning restore CS4014 // Because this call is not awaited, execution of the current method continues before the call is completed
+                        System.IO.File.Delete(tempPath);
                     }
                     else
                     {
@@ -186,14 +191,19 @@ namespace LocalDataAccess.Droid
 #pragma warning disable CS4014
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        Toast.MakeText(Android.App.Application.Context, "Error importing master " + exportDatabaseEventArgs.errorMessage, ToastLength.Long).Show();
+                        Toast.MakeText(Android.App.Application.Context, "Error importing master " + errorMessage1, ToastLength.Long).Show();
                     });
 #pragma warning restore CS4014 // Because this call is not awaited, execution of the current method continues before the call is completed
                 }
             }
             catch (Exception e)
             {
-
+#pragma warning disable CS4014 // Because this call is not awaited, execution of the current method continues before the call is completed
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    Toast.MakeText(Android.App.Application.Context, "Error importing master " + e.Message, ToastLength.Long).Show();
+                });
+#pragma warning restore CS4014 // Because this call is not awaited, execution of the current method continues before the call is completed
             }
             finally
             {
@@ -386,18 +396,27 @@ namespace LocalDataAccess.Droid
             caller = _caller;
             string ErrorMessage;
             bool tSetup = SetupWebSite(out ErrorMessage);
-            myWebservice.ExportClientDatabaseAsync(clientNumber, caller);
+            if (string.IsNullOrEmpty(ErrorMessage))
+            {
+                myWebservice.ExportClientDatabaseAsync(clientNumber, caller);
+            }
+            else
+            {
+                Toast.MakeText(Android.App.Application.Context, "Error connecting to web service " + ErrorMessage, ToastLength.Long).Show();
+                Caller.TurnOffProgressBar();
+            }
 
         }
 
         private void ImportClientCompleted(Object sender, ExportClientDatabaseCompletedEventArgs exportClientDatabaseEventArgs)
         {
             bool usedSuccessful = false;
+            string errorMessage1 = null;
             try
             {
                 if (exportClientDatabaseEventArgs.Error != null)
                 {
-                    string errorMessage1 = exportClientDatabaseEventArgs.Error.Message;
+                    errorMessage1 = exportClientDatabaseEventArgs.Error.Message;
                 }
                 else if (exportClientDatabaseEventArgs.Cancelled)
                 {
@@ -405,6 +424,7 @@ namespace LocalDataAccess.Droid
                 else
                 {
                     usedSuccessful = !exportClientDatabaseEventArgs.errorFound;
+                    errorMessage1 = exportClientDatabaseEventArgs.errorMessage;
                 }
 
                 if (usedSuccessful)
@@ -417,6 +437,8 @@ namespace LocalDataAccess.Droid
                     catch (Exception exT)
                     {
                         Toast.MakeText(Android.App.Application.Context, "Unable to write out temp file " + exT.Message, ToastLength.Long).Show();
+                        System.IO.File.Delete(tempPath);
+                        return;
 
                     }
 
@@ -430,6 +452,7 @@ namespace LocalDataAccess.Droid
                             Toast.MakeText(Android.App.Application.Context, "Unable to overwrite existing client db " + errorMessage, ToastLength.Long).Show();
                         });
 #pragma warning restore CS4014 // Because this call is not awaited, execution of the current method continues before the call is completed
+                        System.IO.File.Delete(tempPath);
                     }
                     else
                     {
@@ -457,14 +480,19 @@ namespace LocalDataAccess.Droid
 #pragma warning disable CS4014
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        Toast.MakeText(Android.App.Application.Context, "Error importing client " + exportClientDatabaseEventArgs.errorMessage, ToastLength.Long).Show();
+                        Toast.MakeText(Android.App.Application.Context, "Error importing client " + errorMessage1, ToastLength.Long).Show();
                     });
 #pragma warning restore CS4014 // Because this call is not awaited, execution of the current method continues before the call is completed
                 }
             }
             catch (Exception e)
             {
-
+#pragma warning disable CS4014 // Because this call is not awaited, execution of the current method continues before the call is completed
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    Toast.MakeText(Android.App.Application.Context, "Error importing client " + e.Message, ToastLength.Long).Show();
+                });
+#pragma warning restore CS4014 // Because this call is not awaited, execution of the current method continues before the call is completed
             }
             finally
             {

@@ -2,13 +2,14 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using LocalDataAccess.Droid;
+using WCF = LocalDataAccess.Droid.ScannerCollectionWCF;
 using Xunit;
 
 namespace Receiving.Tests
 {
     /// <summary>
     /// The older data-collection parts that no screen opens: AddCategory over DAL's client
-    /// database.
+    /// database, and WebPortal's downloads into it.
     /// </summary>
     public class OlderPartsTests
     {
@@ -22,6 +23,12 @@ namespace Receiving.Tests
             AndroidHost.RunUntilIdle();
         }
 
+        static void Complete(WebPortal portal, string handler, System.EventArgs args)
+        {
+            typeof(WebPortal).GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(portal, new object[] { null, args });
+            AndroidHost.RunUntilIdle();
+        }
+
         [Fact]
         public void ACategoryIsSavedAndADuplicateOfferedForDeletion()
         {
@@ -29,6 +36,17 @@ namespace Receiving.Tests
             AddCategory(" Snacks ");
             Assert.Equal("Snacks", MainSettings.SelectedVendor);
             Assert.Contains(DAL.GetCategories(Phone.Company, "Main Street", out string error), c => c.Category == "Snacks");
+
+            // A client download that can't be written keeps the client database; a failed
+            // download, or one with no web service to call, is told.
+            var portal = new WebPortal { Caller = new SettingsDetails() };
+            Complete(portal, "ImportClientCompleted", new WCF.ExportClientDatabaseCompletedEventArgs(new object[] { null, "", false, true }, null, false, null));
+            Assert.Contains(DAL.GetCategories(Phone.Company, "Main Street", out error), c => c.Category == "Snacks");
+            Complete(portal, "ImportMasterCompleted", new WCF.ExportDatabaseCompletedEventArgs(null, new System.TimeoutException("No answer"), false, null));
+            Complete(portal, "ImportClientCompleted", new WCF.ExportClientDatabaseCompletedEventArgs(null, new System.TimeoutException("No answer"), false, null));
+            Assert.True(Phone.Printed("Error importing master No answer") && Phone.Printed("Error importing client No answer"));
+            portal.ImportClient("1", portal.Caller);
+            Assert.True(Phone.Printed("Error connecting to web service"));
 
             AddCategory("Snacks");
             Assert.Contains("Category Exists", Phone.Screen);
