@@ -23,6 +23,7 @@ namespace Android.Runtime
         static bool pa726Started, pa726Sound;
 
         internal static bool Connected => System.Environment.GetEnvironmentVariable("RECEIVING_CONNECTED") != "0";
+        internal static bool SwitchedOff(string printer) => (System.Environment.GetEnvironmentVariable("RECEIVING_PRINTERS_OFF") ?? "").Split(',', StringSplitOptions.TrimEntries).Contains(printer);
         static string Live => Model.ToUpper() == "PA726" || Model.ToUpper() == "EA602" ? Model.ToUpper() : "CipherLab";
 
         // Reads the settings, makes the device folder and puts the app's Personal folder in it
@@ -125,7 +126,8 @@ namespace Android.Bluetooth
         public BluetoothSocket CreateRfcommSocketToServiceRecord(Java.Util.UUID uuid) => new BluetoothSocket(Name);
     }
 
-    // A connection to a paired printer: what is written is appended to its file.
+    // A connection to a paired printer: what is written is appended to its file. One switched off
+    // (RECEIVING_PRINTERS_OFF) does not connect.
     public sealed class BluetoothSocket
     {
         readonly string printer;
@@ -141,7 +143,7 @@ namespace Android.Bluetooth
 
         public void Connect()
         {
-            if (!DeviceState.Printers.Contains(printer))
+            if (!DeviceState.Printers.Contains(printer) || DeviceState.SwitchedOff(printer))
             {
                 throw new IOException("read failed, socket might closed or timeout");
             }

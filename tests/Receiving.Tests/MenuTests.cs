@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Android.Runtime;
 using SQLite;
 using Xunit;
 
@@ -76,6 +77,9 @@ namespace Receiving.Tests
             Phone.Tap("Abort");
             Assert.StartsWith("== Incorrect Version ==", Phone.Screen);
             Assert.Contains("version 1.5", Phone.Screen);
+            Phone.Tap("[button] Update");
+            Assert.True(AndroidHost.RunUntil(() => Phone.Printed("[toast] Download failed"), System.TimeSpan.FromSeconds(30)));
+            Assert.DoesNotContain(AndroidHost.Output, l => l.StartsWith("[activity]"));
             MainSettings.WebServiceUrl = url;
             MainSettings.Save(out error);
             File.Delete(MasterDAL.DBFilePath);

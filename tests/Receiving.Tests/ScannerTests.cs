@@ -98,6 +98,13 @@ namespace Receiving.Tests
             LabelPrint.Print("^XA^FDlabel one^FS^XZ");
             string printer = Path.Combine(Phone.Folder, "printer-ZQ520.txt");
             Assert.True(AndroidHost.RunUntil(() => File.Exists(printer) && File.ReadAllText(printer).Contains("label one"), System.TimeSpan.FromSeconds(10)));
+
+            // A paired printer that is switched off: the user is told.
+            System.Environment.SetEnvironmentVariable("RECEIVING_PRINTERS_OFF", "ZQ520");
+            LabelPrint.Print("^XA^FDlabel two^FS^XZ");
+            bool told = AndroidHost.RunUntil(() => Phone.Printed("[toast] Unable to connect to printer."), System.TimeSpan.FromSeconds(10));
+            System.Environment.SetEnvironmentVariable("RECEIVING_PRINTERS_OFF", null);
+            Assert.True(told);
         }
     }
 }

@@ -58,10 +58,12 @@ namespace ModalNavigation.Droid
                 if (null == adapter)
                 {
                     await WebPortal.SafeToast(Android.App.Application.Context, "No Bluetooth adapter found.", Android.Widget.ToastLength.Long);
+                    return;
                 }
                 if (!adapter.IsEnabled)
                 {
                     await WebPortal.SafeToast(Android.App.Application.Context, "Bluetooth adapter is not enabled.", Android.Widget.ToastLength.Long);
+                    return;
                 }
 
                 // Matching is a substring test, so "ZQ" matches "ZQ520" and "ZQ320". Whichever
@@ -101,9 +103,9 @@ namespace ModalNavigation.Droid
                         {
                             BthSocket.Connect();
                         }
-                        catch (Exception e) { }//Just assume we're already connected
+                        catch (Exception e) { }//Already connected, or unreachable: IsConnected below tells which
                         // Only writes if Connect succeeded or a connection was already there.
-                        // Otherwise it falls through silently with no toast.
+                        // Otherwise the user is told it could not connect.
                         if (BthSocket.IsConnected)
                         {
                             using (var osw = new OutputStreamWriter(BthSocket.OutputStream))
@@ -128,6 +130,10 @@ namespace ModalNavigation.Droid
                                 // "disconnected" toast.
                                 throw new Exception();
                             }
+                        }
+                        else
+                        {
+                            await WebPortal.SafeToast(Android.App.Application.Context, "Unable to connect to printer.", Android.Widget.ToastLength.Long);
                         }
                     }
                 }

@@ -140,7 +140,8 @@ namespace ModalNavigation.Droid
             bool isbeep = beepType == 1;
             SendBroadcast("sound", isbeep, "unitech.scanservice.sound");
 
-            ResumePA726();
+            if (ScannerState == ScannerStateType.Off) StopPA726();
+            else ResumePA726();
         }
 
         public static void InitCypherLab(int beepType)
@@ -224,7 +225,7 @@ namespace ModalNavigation.Droid
 
         public static void InitEA602()
         {
-            sm = new ScanManager();
+            sm = sm ?? new ScanManager();
 
             sm.OpenScanner();
             int[] names = { 70000 };
@@ -273,6 +274,8 @@ namespace ModalNavigation.Droid
             catch (Exception e)
             {
             }
+
+            if (ScannerState == ScannerStateType.Off) StopEA602();
         }
 
         public static void InitScanner(int beeptype)

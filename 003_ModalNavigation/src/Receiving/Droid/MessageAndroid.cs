@@ -217,7 +217,7 @@ namespace Receiving.Droid
         public void StartDownload()
         {
             File.Delete(Android.OS.Environment.ExternalStorageDirectory + "/download/cmiutilities.apk");
-            DownloadFile("http://downloads.example/installtest/cmiutilities.apk");
+            DownloadFile("https://downloads.example/installtest/cmiutilities.apk");
         }
 
         void DownloadFile(string m_uri)
@@ -231,6 +231,11 @@ namespace Receiving.Droid
             webClient.DownloadFileCompleted += ((object sender, AsyncCompletedEventArgs e) =>
             {
                 string returnvalue = e.Error?.Message;
+                if (e.Error != null || e.Cancelled)
+                {
+                    LongAlert("Download failed. " + returnvalue);
+                    return;
+                }
                 Android.Content.Intent installapp = new Android.Content.Intent(Android.Content.Intent.ActionView);
                 Android.Net.Uri u1 = Android.Net.Uri.FromFile(new Java.IO.File(Android.OS.Environment.ExternalStorageDirectory + "/download/cmiutilities.apk"));
                 installapp.SetDataAndType(u1, "application/vnd.android.package-archive");
@@ -248,10 +253,11 @@ namespace Receiving.Droid
 
         public void InstallApk(string filename)
         {
-            Java.IO.File filePath = new Java.IO.File(Android.OS.Environment.DataDirectory, filename);
+            Java.IO.File filePath = new Java.IO.File(Android.OS.Environment.ExternalStorageDirectory + "/download/" + filename);
 
             Intent install = new Intent(Android.Content.Intent.ActionView);
             install.SetDataAndType(Android.Net.Uri.FromFile(filePath), "application/vnd.android.package-archive");
+            install.AddFlags(Android.Content.ActivityFlags.NewTask);
             Application.Context.StartActivity(install);
         }
 
