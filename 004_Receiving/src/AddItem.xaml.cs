@@ -143,7 +143,7 @@ namespace Receiving
 		/// </summary>
 		bool ValidateFields(out string errorMessage)
 		{
-			if (ValidateNumberField(PurchaseQty.Text))
+			if (ValidateNumberField(PurchaseQty.Text) && ValidateNumberField(SellQty.Text))
 			{
 				errorMessage = "";
 				localItem.PurchaseQty = Convert.ToDecimal(PurchaseQty.Text);
@@ -190,7 +190,6 @@ namespace Receiving
 			if (!ValidateFields(out errorMessage))
 			{
 				DisplayAlert("Error", errorMessage, "Cancel");
-				Navigation.PopModalAsync();
 				return;
 			}
 
@@ -208,7 +207,11 @@ namespace Receiving
 			localItem.Barcode = Barcode.Text;
 			localItem.OrderNumber = VendorItem.Text;
 
-			SaveNewItem(localItem, out errorMessage);
+			if (!SaveNewItem(localItem, out errorMessage))
+			{
+				DisplayAlert("Error", errorMessage, "Cancel");
+				return;
+			}
 			// The detail caller receives the item itself, while the list caller reloads the whole
 			// header from the database.
 			if (Caller != null)
@@ -233,8 +236,7 @@ namespace Receiving
 		{
 			try
 			{
-				DALLocal.InsertUpdateItemLineScanned(out error, itemToSave.HeaderId, itemToSave);
-				return true;
+				return DALLocal.InsertUpdateItemLineScanned(out error, itemToSave.HeaderId, itemToSave) != DALLocal.AddUpdateResult.Error;
 			}
 			catch (Exception ex)
 			{
@@ -250,9 +252,9 @@ namespace Receiving
 
 		private void Minus_OnClicked(object sender, EventArgs e)
 		{
-			int qty = Convert.ToInt32(QuantityPurchased.Text);
+			decimal qty = SetField(QuantityPurchased);
 			// Never decrements below zero.
-			if (qty > 0)
+			if (qty >= 1)
 			{
 				qty--;
 				QuantityPurchased.Text = qty.ToString();
@@ -264,7 +266,7 @@ namespace Receiving
 
 		private void Plus_OnClicked(object sender, EventArgs e)
 		{
-			int qty = Convert.ToInt32(QuantityPurchased.Text);
+			decimal qty = SetField(QuantityPurchased);
 			qty++;
 			QuantityPurchased.Text = qty.ToString();
 			QuantityPurchased_OnTextChanged(sender, null);

@@ -63,9 +63,8 @@ namespace Receiving
         {
             get
             {
-                // This stays null if the file cannot be opened; the getter then returns null, and
-                // callers' calls on it throw inside their own try blocks, so failures reach them
-                // as ErrorMessage.
+                // If the file cannot be opened the error is thrown on, so it reaches callers'
+                // own try blocks, and so their ErrorMessage, with its real cause.
                 SQLiteConnection conn = null;
                 try
                 {
@@ -75,7 +74,7 @@ namespace Receiving
                 }
                 catch (Exception)
                 {
-                    //ignored
+                    throw;
                 }
                 if (conn != null)
                 {
@@ -114,8 +113,8 @@ namespace Receiving
         {
             get
             {
-                // As with the master connection, this stays null when opening fails, and callers
-                // surface the failure through their catch blocks.
+                // As with the master connection, a failure to open is thrown on, and callers
+                // surface it through their catch blocks.
                 SQLiteConnection conn = null;
                 try
                 {
@@ -125,7 +124,7 @@ namespace Receiving
                 {
                     string msg = e.Message;
                     string stack = e.StackTrace;
-                    //ignore
+                    throw;
                 }
                 if (conn != null)
                 {
@@ -384,11 +383,10 @@ namespace Receiving
             {
                 string suffix;
                 bool isText;
-                // The suffix and isText outputs of ReadFile are not used here; only the raw bytes
-                // are returned.
+                // ReadFile's outputs are its error message and whether the read worked.
                 rt.Contents = DependencyService.Get<IFileIO>().ReadFile(DbPathClient, out suffix, out isText);
-                rt.ErrorMessage = string.Empty;
-                rt.Successful = true;
+                rt.ErrorMessage = suffix;
+                rt.Successful = isText;
                 return rt;
             }
             catch (Exception ex)
@@ -411,6 +409,9 @@ namespace Receiving
                 // Set up destination connection
                 using (var destinationConn = new SQLiteConnection(DbPathClient, true))
                 {
+                    // Nothing is kept unless all of it is: a failure before the commit rolls back
+                    // when the connection closes.
+                    destinationConn.BeginTransaction();
                     // Delete all records in destination DB with existing Client Number
                     destinationConn.Execute("DELETE FROM ClientBarcode WHERE ClientNumber = ?", clientNumber);
 
@@ -423,14 +424,14 @@ namespace Receiving
                         // Iterate through source database records, add to destination database
                         foreach (ClientBarcode barcode in barcodes)
                         {
-                            // InsertOrReplace matches on the primary key, so a source row whose
-                            // key equals an existing destination row replaces it, even if that row
-                            // belongs to another client.
-                            destinationConn.InsertOrReplace(barcode);
+                            // Insert leaves the AutoIncrement key out, so each row gets a new one
+                            // and no other client's row is replaced.
+                            destinationConn.Insert(barcode);
                         }
 
                         conn.Close();
                     }
+                    destinationConn.Commit();
                 }
 
                 // Return No Error
@@ -453,13 +454,12 @@ namespace Receiving
         {
             string destinationDatabasePath = DependencyService.Get<IFileIO>().GetDatabasePath(filename);
 
-            if (DependencyService.Get<IFileIO>().FileExists(destinationDatabasePath))
+            if (DependencyService.Get<IFileIO>().FileExists(destinationDatabasePath) && DependencyService.Get<IFileIO>().FileExists(sourceDatabasePath))
             {
                 try
                 {
-                    // If the delete succeeds but the copy below fails, the target file is left
-                    // absent; the next connection open creates an empty database with fresh
-                    // tables.
+                    // The target is deleted only when there is a source to copy over it; a missing
+                    // source leaves it in place and the copy below fails.
                     DependencyService.Get<IFileIO>().FileDelete(destinationDatabasePath);
                 }
                 catch (Exception ex)
@@ -471,7 +471,11 @@ namespace Receiving
 
             try
             {
-                DependencyService.Get<IFileIO>().FileCopy(sourceDatabasePath, destinationDatabasePath);
+                if (!DependencyService.Get<IFileIO>().FileCopy(sourceDatabasePath, destinationDatabasePath))
+                {
+                    errorMessage = "Unable to copy " + sourceDatabasePath;
+                    return false;
+                }
             }
             catch (Exception ex)
             {
@@ -817,8 +821,9 @@ namespace Receiving
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ErrorMessage = ex.Message;
                 return false;
             }
         }

@@ -83,21 +83,36 @@ namespace Receiving
         public static async Task<StatusReport> ClearPhysicalCount() { return await ExecuteDBAsync("DELETE FROM TransactionItemPkgCount"); }
 
         /// <summary>
-        /// Each call opens a fresh synchronous connection and closes it once the delete runs.
+        /// Each call opens a fresh synchronous connection and closes it once the delete runs. A
+        /// failure is logged, not thrown, as nothing awaits these.
         /// </summary>
         public static async void DeletePhysicalCountRecord(TransactionItemPkgCount myRec)
         {
-            using (var DbConnectionLocal = DALLocal.DbConnectionLocal)
+            try
             {
-                DbConnectionLocal.Execute("DELETE FROM TransactionItemPkgCount where Id = ?", myRec.Id);
+                using (var DbConnectionLocal = DALLocal.DbConnectionLocal)
+                {
+                    DbConnectionLocal.Execute("DELETE FROM TransactionItemPkgCount where Id = ?", myRec.Id);
+                }
+            }
+            catch (Exception Ex)
+            {
+                await Log("Error DeletePhysicalCountRecord " + Ex.Message, Ex.StackTrace);
             }
         }
 
         public static async void DeleteLotteryRecord(TransactionItem myRec)
         {
-            using (var DbConnectionLocal = DALLocal.DbConnectionLocal)
+            try
             {
-                DbConnectionLocal.Execute("DELETE FROM TransactionItem where Id = ?", myRec.Id);
+                using (var DbConnectionLocal = DALLocal.DbConnectionLocal)
+                {
+                    DbConnectionLocal.Execute("DELETE FROM TransactionItem where Id = ?", myRec.Id);
+                }
+            }
+            catch (Exception Ex)
+            {
+                await Log("Error DeleteLotteryRecord " + Ex.Message, Ex.StackTrace);
             }
         }
 
@@ -188,7 +203,7 @@ namespace Receiving
                 newEntry.WhatHappened = message;
                 newEntry.StackTrace = stackTrace;
                 await LocalConnection.InsertAsync(newEntry); //put log entry in
-                await ExecuteDBAsync("DELETE FROM Log WHERE When Occurred <= date('now','-3 day')");
+                await LocalConnection.ExecuteAsync("DELETE FROM Log WHERE WhenOccurred <= ?", DateTime.Now.AddDays(-3));
                 sR.Ok = true;
                 sR.errorMessage = "";
             }
@@ -368,9 +383,6 @@ namespace Receiving
                 {
                     DbConnectionLocal.CreateTable<Company>();
 
-
-                    // Runs before the lookup below, so the table is empty at that point.
-                    DbConnectionLocal.Execute("DELETE FROM Company");
                     Company companyFound = DbConnectionLocal.Table<Company>().FirstOrDefault(p => p.Name == myCompany.Name);
 
                     if (companyFound != null)
@@ -1603,8 +1615,7 @@ namespace Receiving
 
         /// <summary>
         /// Each read opens a new synchronous connection, so callers must dispose it, which the
-        /// using blocks do. If opening throws, null is returned and the caller's first call on it
-        /// throws inside the caller's own try.
+        /// using blocks do. If opening throws, the error is thrown on into the caller's own try.
         /// </summary>
         private static SQLiteConnection DbConnectionLocal
         {
@@ -1617,6 +1628,7 @@ namespace Receiving
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
 
                 if (Connection != null)
@@ -1672,8 +1684,8 @@ namespace Receiving
                 string fileName;
                 bool fileExists;
                 reReturn.Contents = DependencyService.Get<IFileIO>().ReadFile(DbPathLocal, out fileName, out fileExists);
-                reReturn.ErrorMessage = "";
-                reReturn.Successful = true;
+                reReturn.ErrorMessage = fileName;
+                reReturn.Successful = fileExists;
                 return reReturn;
 
             }

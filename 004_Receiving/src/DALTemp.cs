@@ -40,15 +40,15 @@ namespace Receiving
                 SQLiteConnection connection = null;
                 try
                 {
-                    // Dates are stored as ticks. A failure here is swallowed and the getter
-                    // returns null, so callers then fail with a null reference inside their own
-                    // try blocks.
+                    // Dates are stored as ticks. A failure here is thrown on, so callers' own try
+                    // blocks report its real cause.
                     connection = new SQLiteConnection(DbPathTemp, storeDateTimeAsTicks: true);
                 }
                 catch (Exception ex)
                 {
                     string msg = ex.Message;
                     string stack = ex.StackTrace;
+                    throw;
                 }
                 if (connection != null)
                 {
@@ -150,11 +150,10 @@ namespace Receiving
             ReturnType ret = new ReturnType();
             try
             {
-                // The file-level error and success outputs are ignored, so Successful is true
-                // unless an exception is thrown.
+                // The file read reports its own failure through its error and success outputs.
                 ret.Contents = DependencyService.Get<IFileIO>().ReadFile(DbPathTemp, out string fileErrorMessage, out bool fileSuccessful);
-                ret.ErrorMessage = "";
-                ret.Successful = true;
+                ret.ErrorMessage = fileErrorMessage;
+                ret.Successful = fileSuccessful;
                 return ret;
             }
             catch (Exception ex)

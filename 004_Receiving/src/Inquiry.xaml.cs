@@ -57,7 +57,7 @@ namespace Receiving
         protected override bool OnBackButtonPressed()
         {
             Navigation.PopModalAsync();
-            return base.OnBackButtonPressed();
+            return true;
         }
 
         protected override void OnDisappearing()
@@ -435,27 +435,27 @@ namespace Receiving
                         if (CachedItems != null)
                         {
                             CachedItems.Clear();
-                            CachedItems = new List<ItemPkg>(itemsFound);
-                            MoreToView.IsVisible = true;
-                            return itemsFound[0];
+                            CachedItems = CleanCacheOfInactives(new List<ItemPkg>(itemsFound));
+                            MoreToView.IsVisible = CachedItems.Count > 1;
+                            return CachedItems.FirstOrDefault();
                         }
                     }
                     else
                     {
                         CachedItems.Clear();
                         CachedItems = new List<ItemPkg>(itemsFound);
-                        // Inactive packages are dropped only when the cache is first built. The
-                        // item returned is still the first of the unfiltered results.
+                        // Inactive packages are dropped, and the item returned is the first active
+                        // one.
                         CachedItems = CleanCacheOfInactives(CachedItems);
                         if (CachedItems.Count > 1)
                         {
                             MoreToView.IsVisible = true;
-                            return itemsFound[0];
+                            return CachedItems[0];
                         }
                         else if (CachedItems.Count == 1)
                         {
                             MoreToView.IsVisible = false;
-                            return itemsFound[0];
+                            return CachedItems[0];
                         }
                         else
                         {

@@ -100,8 +100,7 @@ namespace Receiving
         {
             string err;
             // Any existing line item locks the vendor, because items were entered against that
-            // vendor. Delete is enabled in both branches, overriding the bNew choice made earlier
-            // in the constructor.
+            // vendor. Delete is enabled once the invoice is saved, so a new one keeps it disabled.
             if(DALLocal.GetLineItemsForInvoice(out err, headerId ,false).Count > 0)
             {
                 Delete.IsEnabled = true;
@@ -109,7 +108,7 @@ namespace Receiving
             }
             else
             {
-                Delete.IsEnabled = true;
+                Delete.IsEnabled = headerId > 0;
                 Vendor.IsEnabled = true;
             }
         }
@@ -195,9 +194,13 @@ namespace Receiving
                     return false;
                 }
                 // Saving happens inside this check, so both Ok and Line Items write the header
-                // before continuing; the save's err result is not checked.
+                // before continuing; a failed save stops them.
                 localVersion.TransactionType = "Purchase";
-                DALLocal.InsertUpdateInvoice(out err, localVersion);
+                if (DALLocal.InsertUpdateInvoice(out err, localVersion) == DALLocal.AddUpdateResult.Error)
+                {
+                    DependencyService.Get<IMessage>().ShortAlert("Unable to save invoice " + err);
+                    return false;
+                }
                 // Caller must be set, which only the three-argument constructor does; the
                 // one-argument constructor leaves it null.
                 Caller.Refresh();

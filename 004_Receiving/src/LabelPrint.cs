@@ -140,7 +140,8 @@ namespace Receiving
 		private static string getProperZPLforBarcode(string barcodeType)
 		{
 			// barcodeType must not be null, because ToUpper is called on it. The match ignores
-			// case, and EAN13 uses the same command as UPC A.
+			// case. The callers append the height next, so CODE39 first gives its check digit
+			// flag, which comes before the height.
 			switch (barcodeType.ToUpper())
 			{
 				case "UPC A":
@@ -148,11 +149,11 @@ namespace Receiving
 				case "UPC E":
 					return "^B9N";
 				case "CODE39":
-					return "^B3N";
+					return "^B3N,N";
 				case "EAN8":
 					return "^B8N";
 				case "EAN13":
-					return "^BUN";
+					return "^BEN";
 				default:
 					return "";
 			}

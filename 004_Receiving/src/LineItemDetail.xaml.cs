@@ -72,14 +72,12 @@ namespace Receiving
                 if (!string.IsNullOrEmpty(QuantityPurchased.Text))
                 {
                     UpdateItemLine(Barcode.Text, false);
-                    // Runs after the save, so the stored line keeps its cost; only the in-memory
-                    // item is cleared.
-                    LocalItem.Cost = 0;
                 }
                 ContainerFinishScan(barcode);
             }
             catch (Exception e)
             {
+                DisplayAlert("Error", e.Message, "Ok");
             }
         }
 
@@ -101,7 +99,7 @@ namespace Receiving
             catch (Exception e)
             {
                 tcs.SetException(e);
-                tcs.SetResult(false);
+                tcs.TrySetResult(false);
             }
             finally
             {

@@ -107,7 +107,7 @@ namespace Receiving
             catch (Exception err)
             {
                 taskResult.SetException(err);
-                taskResult.SetResult(false);
+                taskResult.TrySetResult(false);
             }
             return taskResult.Task;
         }
@@ -361,12 +361,12 @@ namespace Receiving
                 else if (localItemFind == "ADD")
                 {
                     var itemToAdd = new TransactionItem();
-                    itemToAdd = transactionItemsFound[0];
-                    // The quantity and Id are cleared, so the detail page opens with no quantity
-                    // and no existing line Id.
+                    itemToAdd = Newtonsoft.Json.JsonConvert.DeserializeObject<TransactionItem>(Newtonsoft.Json.JsonConvert.SerializeObject(transactionItemsFound[0]));
+                    // The copy's quantity and Id are cleared, so the detail page opens with no
+                    // quantity and no existing line Id, and the listed line stays as it is.
                     itemToAdd.Quantity = 0;
                     itemToAdd.Id = 0;
-                    var nextPage = new LineItemDetail(transactionItemsFound.First(), this, SelectedTransactionHeaderID, SelectedVendorID);
+                    var nextPage = new LineItemDetail(itemToAdd, this, SelectedTransactionHeaderID, SelectedVendorID);
                     await Navigation.PushModalAsync(nextPage);
                 }
             }
@@ -604,14 +604,14 @@ namespace Receiving
             itemselected = transactionItem;
         }
         /// <summary>
-        /// Compares by Barcode, not Id, so any line sharing the first line's barcode counts as
-        /// first. An empty list gives false.
+        /// Compares by Id, so a line that only shares the first line's barcode is not first. An
+        /// empty list gives false.
         /// </summary>
         public bool IsThisFirst(TransactionItem tI)
         {
             if (TransactionItemList.LineItemList.Count > 0)
             {
-                if (tI.Barcode == TransactionItemList.LineItemList[0].Barcode)
+                if (tI.Id == TransactionItemList.LineItemList[0].Id)
                 {
                     return true;
                 }
@@ -620,14 +620,14 @@ namespace Receiving
             return false;
         }
         /// <summary>
-        /// Same Barcode rule as IsThisFirst, applied to the last line.
+        /// Same Id rule as IsThisFirst, applied to the last line.
         /// </summary>
         public bool IsThisLast(TransactionItem tI)
         {
             if (TransactionItemList.LineItemList.Count > 0)
             {
-                if (TransactionItemList.LineItemList[TransactionItemList.LineItemList.Count - 1].Barcode ==
-                    tI.Barcode)
+                if (TransactionItemList.LineItemList[TransactionItemList.LineItemList.Count - 1].Id ==
+                    tI.Id)
                 {
                     return true;
                 }
@@ -686,8 +686,8 @@ namespace Receiving
                 }
             }
 
-            // Both conditions must hold: the line is not the first by barcode and has a line
-            // before it by position.
+            // Both conditions must hold: the line is not the first and has a line before it by
+            // position.
             if (!IsThisFirst(currentItem) && (foundIndex > 0))
             {
                 this.IsVisible = false;

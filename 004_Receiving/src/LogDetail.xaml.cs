@@ -23,7 +23,7 @@ namespace Receiving
         {
             Navigation.PopModalAsync();
 
-            return base.OnBackButtonPressed();
+            return true;
         }
     }
 }

@@ -94,16 +94,15 @@ namespace Receiving
         }
 
         /// <summary>
-        /// Makes sure this lottery type has at least one invoice. If the count is anything but
-        /// exactly one, a new completed header is inserted and the list is reloaded. The code then
-        /// always works with entry [0].
+        /// Makes sure this lottery type has at least one invoice. If there is none, a new completed
+        /// header is inserted and the list is reloaded. The code then always works with entry [0].
         /// </summary>
         private void LoadData()
         {
             string message;
             LotteryInfoArray[(int)LotteryType]._LotteryInvoiceList = DALLocal.GetAllInvoices(out message, LotteryInfo.GetDBLotteryType(LotteryType));
 
-            if (LotteryInfoArray[(int)LotteryType]._LotteryInvoiceList.Count == 1)
+            if (LotteryInfoArray[(int)LotteryType]._LotteryInvoiceList.Count >= 1)
             {
                 LotteryInfoArray[(int)LotteryType].SelectedLotteryTransactionHeaderID = LotteryInfoArray[(int)LotteryType]._LotteryInvoiceList[0].HeaderId;
             }

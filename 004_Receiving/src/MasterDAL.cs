@@ -1235,12 +1235,12 @@ namespace Receiving
             string destinationDatabasePath = DependencyService.Get<IFileIO>().GetDatabasePath(filename);
             // The pooled async connection to the old file is closed, or it would go on using it.
             new SQLiteAsyncConnection(destinationDatabasePath).CloseAsync().Wait();
-            if (DependencyService.Get<IFileIO>().FileExists(destinationDatabasePath))
+            if (DependencyService.Get<IFileIO>().FileExists(destinationDatabasePath) && DependencyService.Get<IFileIO>().FileExists(sourceDatabasePath))
             {
                 try
                 {
-                    // A failed delete returns false with the error message, and the copy is not
-                    // attempted.
+                    // Deleted only when there is a source to copy over it. A failed delete returns
+                    // false with the error message, and the copy is not attempted.
                     DependencyService.Get<IFileIO>().FileDelete(destinationDatabasePath);
                 }
                 catch (Exception e)
@@ -1260,7 +1260,11 @@ namespace Receiving
 
             try
             {
-                DependencyService.Get<IFileIO>().FileCopy(sourceDatabasePath, destinationDatabasePath);
+                if (!DependencyService.Get<IFileIO>().FileCopy(sourceDatabasePath, destinationDatabasePath))
+                {
+                    errorMessage = "Unable to copy " + sourceDatabasePath;
+                    return false;
+                }
             }
             catch (Exception e)
             {

@@ -290,17 +290,16 @@ namespace Receiving
 
         public void Closing()
         {
-            // Saves only when a product is loaded (Barcode set) and a quantity is pending;
-            // otherwise it just returns focus to the entry.
-            if (LocalItem != null && LocalItem.Barcode != "" && LocalItem.Barcode != null && LocalItem.NewQuantityToAdd != "" && LocalItem.NewQuantityToAdd != null)
+            // Saves only when a product is loaded (Barcode set) and a quantity that reads as a
+            // number is pending; otherwise it just returns focus to the entry.
+            if (LocalItem != null && LocalItem.Barcode != "" && LocalItem.Barcode != null && LocalItem.NewQuantityToAdd != "" && LocalItem.NewQuantityToAdd != null && decimal.TryParse(LocalItem.NewQuantityToAdd, out _))
             {
                 // In AllScans mode the entry is the full count and replaces the stored Count;
                 // otherwise it is added to it. Example: Count 5, entry "-8" gives -3, which is
                 // clamped to 0.
                 if (MainSettings.AllScans)
                 {
-                    // Convert.ToDecimal throws on text such as "." or "abc"; nothing here catches
-                    // it, so the exception reaches the caller.
+                    // Text such as "." or "abc" never gets here, as the check above reads it first.
                     LocalItem.Count = Convert.ToDecimal(LocalItem.NewQuantityToAdd == "" ? "0" : LocalItem.NewQuantityToAdd);
                 }
                 else

@@ -43,7 +43,7 @@ namespace Receiving
         protected override bool OnBackButtonPressed()
         {
             Navigation.PopModalAsync();
-            return base.OnBackButtonPressed();
+            return true;
         }
 
         protected override void SetScanData(string barcode)
@@ -94,7 +94,7 @@ namespace Receiving
 
         public void Closing(Entry sourceButton)
         {
-            if (!string.IsNullOrEmpty(LocalItem.NewQuantityToAdd))
+            if (!string.IsNullOrEmpty(LocalItem.NewQuantityToAdd) && decimal.TryParse(LocalItem.NewQuantityToAdd, out _))
             {
                 if (MainSettings.AllScans)
                 {

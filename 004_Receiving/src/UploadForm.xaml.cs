@@ -27,6 +27,9 @@ namespace Receiving
 
         public bool UploadLotteryReturn { get; set; }
 
+        // The invoices of the upload in progress; only these are deleted once it succeeds.
+        ObservableCollection<TransactionFamily> SentInvoices = new ObservableCollection<TransactionFamily>();
+
         //--------------------------------------------------------------
         public UploadForm()
         {
@@ -85,10 +88,10 @@ namespace Receiving
         //--------------------------------------------------------------
         protected override bool OnBackButtonPressed()
         {
-            // The pop is started without waiting, and the base result decides whether the system
-            // also handles the back press.
+            // The pop is started without waiting, and the press is reported handled so the system
+            // does not pop again.
             Navigation.PopModalAsync();
-            return base.OnBackButtonPressed();
+            return true;
         }
         //--------------------------------------------------------------
         private void AddToInvoices(string transactionType, ref ObservableCollection<TransactionFamily> invoiceFamilyList)
@@ -200,6 +203,7 @@ namespace Receiving
                             // and the method returns before the log write finishes.
                             Task.Run(async () => { await DALLocal.Log("Error serializing Transactions for Upload " + e.Message, e.StackTrace); });
                             DependencyService.Get<IMessage>().ShortAlert("Error Serializing Transactions for upload.");
+                            AfterUpload();
                             return;
                         }
 
@@ -217,14 +221,16 @@ namespace Receiving
                         {
                             // The page passes itself to the portal. Deleting the sent invoices and
                             // re-enabling the button are not done in this method.
+                            SentInvoices = invoiceFamilyList;
                             DependencyService.Get<IWebPortal>().SendTransactionsToWebService(this, MainSettings.FixUrl(MainSettings.WebServiceUrl), invoicesJSON,
                                 ForceLastSyncUpdate, MainSettings.selectedCompany.CompanyId, MainSettings.selectedStore.StoreID);
                         }
                         catch (Exception e)
                         {
-                            // A failure to send is only logged. No alert is shown and the button
-                            // stays disabled.
+                            // A failure to send is logged and shown, and the button is enabled again.
                             Task.Run(async () => { await DALLocal.Log("Error serializing Sending Transactions for Upload " + e.Message, e.StackTrace); });
+                            DependencyService.Get<IMessage>().ShortAlert("Error Sending Transactions for upload " + e.Message);
+                            AfterUpload();
                         }
                     }
                     else { DependencyService.Get<IMessage>().ShortAlert("Nothing to upload."); AfterUpload(); }
@@ -232,8 +238,10 @@ namespace Receiving
                 }
                 catch (Exception e)
                 {
-                    // Any failure while collecting is only logged, with no message to the user.
+                    // Any failure while collecting is logged and shown, and the button is enabled again.
                     Task.Run(async () => { await DALLocal.Log("Error with Upload " + e.Message, e.StackTrace); });
+                    DependencyService.Get<IMessage>().ShortAlert("Error with Upload " + e.Message);
+                    AfterUpload();
                     return;
                 }
             } else { DependencyService.Get<IMessage>().ShortAlert("Nothing to upload."); AfterUpload(); }
@@ -243,10 +251,10 @@ namespace Receiving
         public void DeleteInvoicesAfterUpload()
         {
             string message;
-            // This re-reads the database instead of using the list that was sent. For each kind
-            // whose flag is set at this moment, it removes every complete invoice of that kind,
-            // including ones skipped during collection for having no lines.
-            ObservableCollection<TransactionHeader> headers = DALLocal.GetAllCompleteInvoices(out message);
+            // Only the invoices that were sent are removed, not ones completed, or of a kind
+            // switched on, while the upload ran, nor ones skipped during collection for having no
+            // lines.
+            ObservableCollection<TransactionHeader> headers = new ObservableCollection<TransactionHeader>(SentInvoices.Select(f => f.FamilyTransactionHeader));
 
             try
             {
@@ -361,8 +369,8 @@ namespace Receiving
         //-------------------------------------------------------------------------
         private void UploadButton_Clicked(object sender, EventArgs e)
         {
-            // DoUpload re-enables the button itself only after "Nothing to upload", the portal
-            // through AfterUpload once the upload ends, and after other errors it stays disabled.
+            // DoUpload re-enables the button itself after "Nothing to upload" and after errors, the
+            // portal through AfterUpload once the upload ends.
             UploadButton.IsEnabled = false;
 
             DoUpload();

@@ -40,7 +40,7 @@ namespace Receiving
         protected override bool OnBackButtonPressed()
         {
             Navigation.PopModalAsync();
-            return base.OnBackButtonPressed();
+            return true;
         }
 
         protected override void SetScanData(string barcode)
@@ -59,6 +59,11 @@ namespace Receiving
         {
             string errMsg;
             var vendors = MasterDAL.VendorsByBarcode(barcode, out errMsg);
+            if (!string.IsNullOrEmpty(errMsg))
+            {
+                DependencyService.Get<IMessage>().LongAlert(errMsg);
+                return;
+            }
             var narrowed = new ObservableCollection<ListItem>();
 
             if (vendors.Any())

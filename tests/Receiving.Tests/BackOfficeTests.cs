@@ -56,6 +56,8 @@ namespace Receiving.Tests
             var header = new TransactionHeader { TransactionType = "Purchase", InvoiceNumber = "UP-7", VendorID = "V", TransactionComplete = true };
             DALLocal.InsertUpdateInvoice(out string error, header);
             DALLocal.InsertUpdateItemLine(out error, header.HeaderId, new TransactionItem { Barcode = "074123001015", OrderNumber = "BC12", Quantity = 3 }, 0);
+            var empty = new TransactionHeader { TransactionType = "Purchase", InvoiceNumber = "UP-8", VendorID = "V", TransactionComplete = true };
+            DALLocal.InsertUpdateInvoice(out error, empty);
 
             Phone.Tap("Upload");
             Phone.Tap("[button] Upload");
@@ -63,11 +65,14 @@ namespace Receiving.Tests
             string sent = File.ReadAllText(Phone.Received("_Transactions_"));
             Assert.Contains("\"InvoiceNumber\":\"UP-7\"", sent);
             Assert.DoesNotContain(DALLocal.GetAllInvoices(out error), h => h.HeaderId == header.HeaderId);
+            // Only what was sent is deleted: an invoice with no lines is not sent, so it stays.
+            Assert.Contains(DALLocal.GetAllInvoices(out error), h => h.HeaderId == empty.HeaderId);
 
             Phone.Tap("Upload");
             Phone.Tap("[button] Upload");
             Assert.True(Phone.Printed("[toast] Nothing to upload."));
             Assert.Contains("[button] Upload", Phone.Screen);
+            DALLocal.DeleteTransactionAndChildren(out error, empty.HeaderId);
         }
 
         [Fact]

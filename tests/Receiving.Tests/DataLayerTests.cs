@@ -57,6 +57,7 @@ namespace Receiving.Tests
             try
             {
                 Assert.True(MasterDAL.OverwriteDB(built, out string error, "Installed.sqlite"));
+                Assert.False(MasterDAL.OverwriteDB(Path.Combine(Phone.Folder, "missing.sqlite"), out error, "Installed.sqlite"));
                 MasterDAL.DBFilePath = path;
 
                 Assert.Equal(new[] { "Single", "Six" }, MasterDAL.ItemPkgsByBarcode("0001").Select(p => p.Name));

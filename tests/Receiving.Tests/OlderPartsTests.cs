@@ -1,6 +1,7 @@
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
+using System.Linq;
 using LocalDataAccess.Droid;
 using WCF = LocalDataAccess.Droid.ScannerCollectionWCF;
 using Xunit;
@@ -47,6 +48,27 @@ namespace Receiving.Tests
             Assert.True(Phone.Printed("Error importing master No answer") && Phone.Printed("Error importing client No answer"));
             portal.ImportClient("1", portal.Caller);
             Assert.True(Phone.Printed("Error connecting to web service"));
+
+            // A database copied in from a file that is missing keeps the one there.
+            Assert.False(DAL.OverwriteDB(System.IO.Path.Combine(Phone.Folder, "missing.sqlite"), out error, DAL.ClientName));
+            Assert.Contains(DAL.GetCategories(Phone.Company, "Main Street", out error), c => c.Category == "Snacks");
+
+            // One client's barcodes replaced from a file keep the other client's rows, and a file
+            // that can't be read keeps the client's own.
+            var other = new LocalDataAccess.ClientBarcode { ClientNumber = "B", BarCode = "222" };
+            DAL.InsertUpdateBarCode(other, out error);
+            string source = System.IO.Path.Combine(Phone.Folder, "barcodes.sqlite");
+            using (var db = new SQLite.SQLiteConnection(source, true))
+            {
+                db.CreateTable<LocalDataAccess.ClientBarcode>();
+                db.InsertOrReplace(new LocalDataAccess.ClientBarcode { ID = other.ID, ClientNumber = "A", BarCode = "111" });
+            }
+            Assert.True(DAL.OverwriteClientBarcode("A", source, out error));
+            Assert.False(DAL.OverwriteClientBarcode("A", Phone.Folder, out error));
+            using (var db = new SQLite.SQLiteConnection(Xamarin.Forms.DependencyService.Get<IFileIO>().GetDatabasePath(DAL.ClientName), true))
+            {
+                Assert.Equal(new[] { "111", "222" }, db.Table<LocalDataAccess.ClientBarcode>().Select(b => b.BarCode).OrderBy(b => b));
+            }
 
             AddCategory("Snacks");
             Assert.Contains("Category Exists", Phone.Screen);

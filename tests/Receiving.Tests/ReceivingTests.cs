@@ -121,6 +121,12 @@ namespace Receiving.Tests
             Phone.Tap("[button] +");
             Phone.Tap("[button] -");
             Assert.Contains("ExCost:\n11. 21.60", Phone.Screen);
+            // A scan that finds nothing to add leaves the line's cost as it was.
+            Phone.Do("scan 000000000017");
+            Phone.Tap("[button] No");
+            Phone.Tap("[button] +");
+            Assert.Contains("ExCost:\n11. 43.20", Phone.Screen);
+            Phone.Tap("[button] -");
             Phone.Tap("<-");
             Assert.Contains("Name: Potato Chips 8oz", Phone.Screen);
             Phone.Tap("->");
@@ -143,8 +149,17 @@ namespace Receiving.Tests
             Assert.Contains("000000000017", Phone.Screen);
             Phone.Type("Name:", "Gum Pack");
             Phone.Type("PurchQty:", "10");
+            // A field that fails the checks is told and the page stays open to mend it.
+            Phone.Type("SellQty:", "0");
+            Phone.Tap("[button] Ok");
+            Assert.Contains("Sell Quantity cannot be zero.", Phone.Screen);
+            Phone.Tap("Cancel");
+            Phone.Type("SellQty:", "1");
             Phone.Type("Cost:", "4");
             Phone.Type("Ret:", "0.80");
+            Phone.Type(". Qty:", "1.5");
+            Phone.Tap("[button] +");
+            Assert.Contains("[entry] 2.5", Phone.Screen);
             Phone.Type(". Qty:", "3");
             Assert.Contains("¤12.00", Phone.Screen);
             Assert.Contains("¤24.00", Phone.Screen);

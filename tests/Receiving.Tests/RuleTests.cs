@@ -72,6 +72,8 @@ namespace Receiving.Tests
             Assert.Contains("^FD$1.19^FS", label);
             Assert.Contains("^FDCandy Bar^FS", label);
             Assert.Contains("^FO120,70,120", LabelPrint.MakeMyZPLLabel("S", "N", "1", "$1", "QR"));
+            Assert.Contains("^BEN,120", LabelPrint.MakeMyZPLLabel("S", "N", "1", "$1", "EAN13"));
+            Assert.Contains("^B3N,N,120", LabelPrint.MakeMyZPLLabel("S", "N", "1", "$1", "CODE39"));
         }
 
         [Fact]

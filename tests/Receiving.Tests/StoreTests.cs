@@ -38,6 +38,10 @@ namespace Receiving.Tests
             Phone.Tap("[button] Print");
             Assert.True(Printed("^FD$6.49^FS"));
 
+            // Of several packages, the first active one is shown.
+            Phone.Do("scan 074123005092");
+            Assert.Contains("Name: Iced Tea 12 Pack", Phone.Screen);
+
             Phone.Do("scan 999000111222");
             Assert.Contains("Item not found in pricebook", Phone.Screen);
             Assert.True(Phone.Printed("[sound] error.wav"));
@@ -62,6 +66,10 @@ namespace Receiving.Tests
             Phone.Type("Add:", "5");
             Phone.Do("scan 055666001069");
             Phone.Type("Add:", "3");
+            Assert.Contains("Count: 8", Phone.Screen);
+            int errors = AndroidHost.Output.Count(l => l.StartsWith("[error]"));
+            Phone.Type("Add:", ".");
+            Assert.Equal(errors, AndroidHost.Output.Count(l => l.StartsWith("[error]")));
             Assert.Contains("Count: 8", Phone.Screen);
 
             Phone.Do("scan 074123001015");
@@ -121,7 +129,14 @@ namespace Receiving.Tests
         [Fact]
         public async Task LoggedErrorsAreListedShownAndCleared()
         {
+            using (var db = new SQLite.SQLiteConnection(Xamarin.Forms.DependencyService.Get<IFileIO>().GetDatabasePath(DALLocal.LocalName)))
+            {
+                db.CreateTable<Log>();
+                db.Insert(new Log { WhenOccurred = DateTime.Now.AddDays(-4), WhatHappened = "Old failure" });
+            }
             await DALLocal.Log("Test failure 42", "at Somewhere.Line(7)");
+            // Entries older than three days go as a new one comes.
+            Assert.DoesNotContain(DALLocal.GetLog(out string error), l => l.WhatHappened == "Old failure");
             Phone.Tap("Settings");
             Phone.Tap("View Log");
             Phone.Tap("Test failure 42");
@@ -129,7 +144,7 @@ namespace Receiving.Tests
             Phone.Back();
             Phone.Tap("Clear Log");
             Assert.DoesNotContain("Test failure 42", Phone.Screen);
-            Assert.Empty(DALLocal.GetLog(out string error));
+            Assert.Empty(DALLocal.GetLog(out error));
         }
     }
 }

@@ -74,7 +74,8 @@ namespace Receiving.Controls
             checkmark.CheckedChanged += (s, e) =>
             {
                 string Error;
-                DALLocal.InsertUpdateInvoice(out Error, (TransactionHeader)BindingContext);
+                if (DALLocal.InsertUpdateInvoice(out Error, (TransactionHeader)BindingContext) == DALLocal.AddUpdateResult.Error)
+                    DependencyService.Get<IMessage>().ShortAlert("Unable to save invoice " + Error);
             };
 
             // Column weights differ from the header grid on InvoicePage, so header and row columns

@@ -185,10 +185,9 @@ namespace Receiving.Pages
         
         protected override bool OnBackButtonPressed()
         {
-            // The modal is popped here and the base handler still runs, so both see the back
-            // press.
+            // The modal is popped here, and the press is reported handled so nothing pops again.
             Navigation.PopModalAsync();
-            return base.OnBackButtonPressed();
+            return true;
         }
 
         /// <summary>
@@ -330,7 +329,7 @@ namespace Receiving.Pages
                     else
                     {
                         image.Opacity = 1;
-                        
+                        await DisplayAlert("Error", "Error Deleting Invoice " + Error, "Ok");
                     }
                 }
                 image.Opacity = 1;

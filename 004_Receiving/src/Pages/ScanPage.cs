@@ -22,7 +22,7 @@ namespace Receiving.Pages
 				DependencyService.Get<IMessage>().SetScannerState(_destinationType);
 			}
 		}
-		static string SenderScreen = null;
+		string SenderScreen = null;
 		static bool AlreadyScanning = false;
 		public static string BarCodeType = "";
 
@@ -30,8 +30,8 @@ namespace Receiving.Pages
 		{
 			base.OnAppearing();
 
-			// SenderScreen is static, so the page that appeared last owns the message name;
-			// unknown types map to "Off".
+			// Each page keeps the message name it subscribed under, so it unsubscribes only its
+			// own; unknown types map to "Off".
 			SenderScreen = GetDestinationString(DestinationType);
 
 			if (DestinationType != MainSettings.ScannerStateType.Off)
@@ -102,8 +102,9 @@ namespace Receiving.Pages
 					SetScanData(vals[0]);
 				}
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
+				DALLocal.Log("Error handling a scan " + e.Message, e.StackTrace);
 			}
 			finally
 			{

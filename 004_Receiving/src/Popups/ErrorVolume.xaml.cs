@@ -27,8 +27,8 @@ namespace Receiving.Popups
 
             MainSettings.Load(out var err);
             MainSettings.Volume = e.NewValue;
-            // Truncates, so 0.3 held as 0.29999 shows 2, not 3.
-            int vol = (int)(MainSettings.Volume * 10);
+            // Rounds, so 0.3 held as 0.29999 shows 3.
+            int vol = (int)System.Math.Round(MainSettings.Volume * 10);
             VolumeValue.Text = vol.ToString();
             MainSettings.Save(out err);
 

@@ -33,7 +33,7 @@ namespace Receiving.Popups
             LRCaller.CheckShift = false;
             DependencyService.Get<IMessage>().SetScannerState(MainSettings.ScannerStateType.LotteryReceiving);
             Rg.Plugins.Popup.Services.PopupNavigation.PopAsync();
-            return base.OnBackButtonPressed();
+            return true;
         }
 
         protected async override void OnAppearing()

@@ -40,7 +40,7 @@ namespace Receiving.Popups
         {
             LRCaller.CheckShift = false;
             PopupNavigation.PopAsync();
-            return base.OnBackButtonPressed();
+            return true;
         }
 
         protected override async void OnAppearing()

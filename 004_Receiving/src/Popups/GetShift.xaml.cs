@@ -58,7 +58,7 @@ namespace Receiving.Popups
         {
             if (LRCaller != null) LRCaller.CheckShift = false;
             PopupNavigation.PopAsync();
-            return base.OnBackButtonPressed();
+            return true;
         }
 
 		protected override async void OnAppearing()

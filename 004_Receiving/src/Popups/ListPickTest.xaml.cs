@@ -71,6 +71,7 @@ namespace Receiving.Popups
 
         private void ListItemView_OnItemTapped(object sender, ItemTappedEventArgs e)
         {
+            SelectedItem = (ListItem)e.Item;
             Navigation.PopModalAsync();
         }
 

@@ -26,7 +26,7 @@ namespace Receiving.Popups
         protected override bool OnBackButtonPressed()
         {
             Navigation.PopPopupAsync();
-            return base.OnBackButtonPressed();
+            return true;
         }
 
         public void DoRefreshMaster()
@@ -146,7 +146,7 @@ namespace Receiving.Popups
             }
             else
             {
-                if (serviceVersion != d_ver)
+                if (serviceVersion != d_ver || serviceVersion == 0)
                 {
                     if (serviceVersion != 0)
                     {
